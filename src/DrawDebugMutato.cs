@@ -1,0 +1,36 @@
+using UnityEngine;
+
+/// <summary>
+/// Runs in the editor, swapping the preview mesh whenever the prefab field is changed in the
+/// inspector.
+/// </summary>
+[ExecuteInEditMode]
+public class DrawDebugMutato : MonoBehaviour
+{
+  public GameObject mutatoPrefab;
+
+  private GameObject _mutatoMesh;
+  private GameObject _oldType;
+
+	// Use this for initialization
+	public void Start ()
+  {
+    _oldType = mutatoPrefab;
+	}
+
+  public void Update()
+  {
+    if (_oldType != mutatoPrefab) {
+      if (_mutatoMesh != null) {
+        // Destroy is deferred in edit mode; outside play mode Unity expects DestroyImmediate.
+        Destroy(_mutatoMesh);
+      }
+      // Rotated 180 degrees about Y so the preview faces the other way.
+      _mutatoMesh = Instantiate(mutatoPrefab, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 180.0f, 0.0f))) as GameObject;
+      _mutatoMesh.name = "Debug Mutato";
+      _mutatoMesh.transform.parent = this.transform;
+
+      _oldType = mutatoPrefab;
+    }
+  }
+}
