@@ -100,7 +100,7 @@ public class AudioController : MonoBehaviour
 
 			scriptSegment.Initialize(OnTriggered);
 
-			if (scriptSegment.trigger != ScriptSegment.Trigger.Immediate)
+			if (scriptSegment.trigger != ScriptSegment.AudioTrigger.None)
 			{
 				if (!_triggered)
 				{
@@ -155,7 +155,7 @@ public class AudioController : MonoBehaviour
 					var nextScriptSegment = scriptStaticData.scriptSegments[segmentIndex + 1];
 					// The next segment's trigger is armed while this clip plays. Firing it cuts
 					// the clip short and leaves _triggered set.
-					if (nextScriptSegment.trigger != ScriptSegment.Trigger.Immediate)
+					if (nextScriptSegment.trigger != ScriptSegment.AudioTrigger.None)
 					{
 						Debug.Log("Waiting");
 						_triggered = false;
@@ -250,7 +250,7 @@ public class AudioController : MonoBehaviour
 			//add "ten", "eleven", ..., "nineteen" clip because it's irregular
 			if (chunk < 20)
 			{
-				clips.Add(_teens[chunk - 1 - 10]);
+				clips.Add(_teens[chunk - 10]);
 				chunk = 0; //we've used 2 digits for this + hundreds, so we can skip the other steps
 			}
 			else

@@ -70,7 +70,7 @@ public class Mutato : MutatoBase {
     //======= GENERATION ===========================================================================
 
     // Generates a mutato from a panel, using existing data. Optionally allows to skip generation of texture.
-    public IEnumerator Generate(MutatoData data, MutatoPanelData mutatoPanelData, bool includeTexture = true,
+    public IEnumerator Generate(MutatoData data, MutatoPanelData mutatoPanelData = null, bool includeTexture = true,
                                 bool autoPlayBehaviours = false)
     {
         // Panel data and behaviours are only assigned after all body parts exist.

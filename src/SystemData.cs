@@ -129,6 +129,7 @@ public class SystemData : ISerializable
   public static SystemData Generate(SystemStaticData systemStaticData, List<MutatoData.Type> unlockedMutatos)
 	{
 		SystemData systemData = new SystemData();
+		systemData.id = systemStaticData.id;
 
 		// Generate the type of mutato for the system.
 		systemData.systemMutatoType = GetRandomLockedMutatoType(unlockedMutatos);

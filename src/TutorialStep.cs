@@ -1,0 +1,8 @@
+public enum TutorialStep
+{
+	None,
+	Lab1,
+	PickFirstMutato,
+	PickSecondMutato,
+	Complete
+}
