@@ -89,12 +89,16 @@ namespace MutatoExample
         }
 
         /// <summary>
-        /// The stick is the grabbed piece (a hand carries the whole toy); the feather at its tip is the piece pets
-        /// bite and cling to, and it plays the swing sounds.
+        /// The stick is the grabbed piece (the hand carries it and the feather on it); the feather at its tip is
+        /// the piece pets bite and cling to, and it plays the swing sounds. The pieces pass their hand events up to
+        /// the FeatherStick on the root.
         /// </summary>
         private static void BuildFeatherStick(PetPrototype scene)
         {
-            GameObject stick = Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
+            GameObject toy = Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
+            toy.AddComponent<AudioSource>();
+
+            GameObject stick = Child(toy, "Stick", Vector3.zero);
             stick.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider stickCollider = stick.AddComponent<BoxCollider>();
             stickCollider.center = new Vector3(0f, 0f, 0.25f);
@@ -114,12 +118,13 @@ namespace MutatoExample
             scene.feather = featherObject.AddComponent<InteractableToyPiece>();
             SetToyPieceSounds(scene.feather, new AudioClip[0], Clips("feather impact", 2, 0.2f), Clips("feather swing", 3, 0.4f), featherObject.transform, 0.05f);
 
-            scene.featherStick = stick.AddComponent<FeatherStick>();
+            scene.featherStick = toy.AddComponent<FeatherStick>();
             SetToy(scene.featherStick, true, true, false, attackTarget);
         }
 
         /// <summary>
-        /// The pointer is the grabbed piece; its light is the spot pets chase and pounce on.
+        /// The pointer is itself the grabbed piece (LaserPointer's Awake hides ToyBase's, so only the hand's own
+        /// messages reach its ToyBase); its light is the spot pets chase and pounce on.
         /// </summary>
         private static void BuildLaserPointer(PetPrototype scene)
         {
