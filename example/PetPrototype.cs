@@ -89,16 +89,13 @@ namespace MutatoExample
         }
 
         /// <summary>
-        /// The stick is the grabbed piece (the hand carries it and the feather on it); the feather at its tip is
-        /// the piece pets bite and cling to, and it plays the swing sounds. The pieces pass their hand events up to
-        /// the FeatherStick on the root.
+        /// The stick is the toy's root and the grabbed piece: the hand parents what it holds, so the feather at the
+        /// tip stays under the FeatherStick while held. The feather is the piece pets bite and cling to ("Sticky
+        /// Object"), and it plays the swing sounds.
         /// </summary>
         private static void BuildFeatherStick(PetPrototype scene)
         {
-            GameObject toy = Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
-            toy.AddComponent<AudioSource>();
-
-            GameObject stick = Child(toy, "Stick", Vector3.zero);
+            GameObject stick = Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
             stick.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider stickCollider = stick.AddComponent<BoxCollider>();
             stickCollider.center = new Vector3(0f, 0f, 0.25f);
@@ -118,7 +115,7 @@ namespace MutatoExample
             scene.feather = featherObject.AddComponent<InteractableToyPiece>();
             SetToyPieceSounds(scene.feather, new AudioClip[0], Clips("feather impact", 2, 0.2f), Clips("feather swing", 3, 0.4f), featherObject.transform, 0.05f);
 
-            scene.featherStick = toy.AddComponent<FeatherStick>();
+            scene.featherStick = stick.AddComponent<FeatherStick>();
             SetToy(scene.featherStick, true, true, false, attackTarget);
         }
 

@@ -222,7 +222,7 @@ public class AudioController : MonoBehaviour
 		foreach (var numberChunk in splitNumber)
 		{
 			clips.AddRange(GetNumberChunkAudioClips(numberChunk));
-			if (significantDigitFactor >= 0)
+			if (significantDigitFactor >= 0 && numberChunk > 0)
 			{
 				clips.Add(GetSignificantDigitAudioClip(significantDigitFactor));
 			}
@@ -242,7 +242,10 @@ public class AudioController : MonoBehaviour
 		{
 			clips.Add(_singleDigits[(chunk / 100) - 1]);
 			clips.Add(_hundred);
-			clips.Add(_and);
+			if (chunk % 100 > 0)
+			{
+				clips.Add(_and);
+			}
 			chunk %= 100;
 		}
 		if (chunk >= 10)

@@ -21,10 +21,15 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes the sounds of the species that supplies the voice.
+    /// Takes the sounds of the species that supplies the voice; a mutato without a voice (null, e.g.
+    /// SpawnRandomMutato's) stays silent.
     /// </summary>
     public void Setup(MutatoStaticData voiceStaticData)
     {
+        if (voiceStaticData == null)
+        {
+            return;
+        }
         _normalSounds = voiceStaticData.normalSounds;
         _distressedSounds = voiceStaticData.distressedSounds;
     }

@@ -24,11 +24,11 @@ public class NavigationTableTop : MonoBehaviour
 	public void Setup()
 	{
 		var playerData = GameController.Instance.playerData;
-		// Buttons beyond the number of systems are hidden. If there are more systems than buttons,
-		// the extra systems get no button.
+		// Each visited system and the next one get a button; those beyond are hidden. If there are more
+		// systems than buttons, the extra systems get no button.
 		for ( int i = 0; i < navigationButtons.Length; i++ )
 		{
-			if ( playerData.systemDatas.Count > i )
+			if ( playerData.systemDatas.Count >= i )
 			{
 				navigationButtons[i].gameObject.SetActive( true );
 				navigationButtons[i].Setup( i, OnNavigationButtonPress );

@@ -6,25 +6,31 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Each test starts a fresh scene and a fresh persistent folder; the engine is one per process.
+/// Each test starts a fresh scene and a fresh persistent folder; the engine is one per process. The game's
+/// log is kept, and a script's exception (the engine logs it as an error and goes on) fails the test.
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
 	protected readonly string persistentPath;
+	protected readonly StringWriter log = new StringWriter();
+	private readonly TextWriter _stdout = Console.Out;
 
 	protected SceneTest()
 	{
 		persistentPath = Path.Combine(Path.GetTempPath(), "mutato-tests-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(persistentPath);
 		Application.persistentDataPath = persistentPath;
+		Console.SetOut(log);
 		EngineHost.NewScene();
 		UnityEngine.Random.InitState(1);
 	}
 
-	public void Dispose()
+	public virtual void Dispose()
 	{
 		EngineHost.NewScene();
+		Console.SetOut(_stdout);
 		Directory.Delete(persistentPath, true);
+		Assert.False(log.ToString().Contains("Error: "), log.ToString());
 	}
 
 	/// <summary>
