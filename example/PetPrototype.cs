@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using FenleRel.PetBehaviourPrototype;
 using UnityEngine;
 
@@ -13,8 +12,6 @@ namespace MutatoExample
     /// </summary>
     public class PetPrototype
     {
-        private const int CLIP_FREQUENCY = 44100;
-
         public GameObject root;
         public GameObject floor;
         public PetController[] pets;
@@ -43,7 +40,7 @@ namespace MutatoExample
             scene.root = new GameObject("PetBehaviourPrototype");
             scene.root.SetActive(false);
 
-            scene.floor = Child(scene.root, "Floor", new Vector3(0f, -0.05f, 0f));
+            scene.floor = Ship.Child(scene.root, "Floor", new Vector3(0f, -0.05f, 0f));
             scene.floor.layer = LayerMask.NameToLayer("Flat Surface");
             scene.floor.AddComponent<BoxCollider>().size = new Vector3(6f, 0.1f, 6f);
 
@@ -65,7 +62,7 @@ namespace MutatoExample
 
         private static PetController BuildPet(GameObject parent, string name, Vector3 position)
         {
-            GameObject pet = Child(parent, name, position);
+            GameObject pet = Ship.Child(parent, name, position);
 
             Rigidbody rigidBody = pet.AddComponent<Rigidbody>();
             rigidBody.isKinematic = true;
@@ -81,10 +78,10 @@ namespace MutatoExample
             pet.AddComponent<VRThrowable>();
 
             PetController controller = pet.AddComponent<PetController>();
-            SetField(controller, "_slimeSounds", Clips(name + " slime", 3, 0.4f));
-            SetField(controller, "_movementSounds", Clips(name + " movement", 3, 0.3f));
-            SetField(controller, "_biteSounds", Clips(name + " bite", 2, 0.3f));
-            SetField(controller, "_distressSound", Clip(name + " distress", 0.8f));
+            Ship.Set(controller, "_slimeSounds", Clips(name + " slime", 3, 0.4f));
+            Ship.Set(controller, "_movementSounds", Clips(name + " movement", 3, 0.3f));
+            Ship.Set(controller, "_biteSounds", Clips(name + " bite", 2, 0.3f));
+            Ship.Set(controller, "_distressSound", Ship.Clip(name + " distress", 0.8f));
             return controller;
         }
 
@@ -95,7 +92,7 @@ namespace MutatoExample
         /// </summary>
         private static void BuildFeatherStick(PetPrototype scene)
         {
-            GameObject stick = Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
+            GameObject stick = Ship.Child(scene.root, "FeatherStick", new Vector3(0.8f, 0.02f, -0.6f));
             stick.AddComponent<Rigidbody>().isKinematic = true;
             BoxCollider stickCollider = stick.AddComponent<BoxCollider>();
             stickCollider.center = new Vector3(0f, 0f, 0.25f);
@@ -103,11 +100,11 @@ namespace MutatoExample
             stick.AddComponent<AudioSource>();
             stick.AddComponent<VRThrowable>();
 
-            GameObject featherObject = Child(stick, "Feather", new Vector3(0f, 0f, 0.7f));
+            GameObject featherObject = Ship.Child(stick, "Feather", new Vector3(0f, 0f, 0.7f));
             featherObject.layer = LayerMask.NameToLayer("Sticky Object");
             featherObject.AddComponent<BoxCollider>().size = new Vector3(0.08f, 0.04f, 0.12f);
             featherObject.AddComponent<AudioSource>();
-            Transform attackTarget = Child(featherObject, "AttackTarget", Vector3.zero).transform;
+            Transform attackTarget = Ship.Child(featherObject, "AttackTarget", Vector3.zero).transform;
 
             scene.featherStickHandle = stick.AddComponent<InteractableToyPiece>();
             SetToyPieceSounds(scene.featherStickHandle, Clips("stick pick up", 2, 0.3f), Clips("stick impact", 2, 0.3f), new AudioClip[0], null, 0f);
@@ -125,15 +122,15 @@ namespace MutatoExample
         /// </summary>
         private static void BuildLaserPointer(PetPrototype scene)
         {
-            GameObject pointer = Child(scene.root, "LaserPointer", new Vector3(-0.8f, 0.3f, -0.8f));
+            GameObject pointer = Ship.Child(scene.root, "LaserPointer", new Vector3(-0.8f, 0.3f, -0.8f));
             pointer.transform.rotation = Quaternion.Euler(30f, 20f, 0f);
             pointer.AddComponent<Rigidbody>().isKinematic = true;
             pointer.AddComponent<BoxCollider>().size = new Vector3(0.03f, 0.03f, 0.15f);
             pointer.AddComponent<AudioSource>();
             pointer.AddComponent<VRThrowable>();
 
-            Transform emitter = Child(pointer, "Emitter", new Vector3(0f, 0f, 0.08f)).transform;
-            GameObject light = Child(pointer, "LaserLight", new Vector3(0f, 0f, 0.1f));
+            Transform emitter = Ship.Child(pointer, "Emitter", new Vector3(0f, 0f, 0.08f)).transform;
+            GameObject light = Ship.Child(pointer, "LaserLight", new Vector3(0f, 0f, 0.1f));
             scene.laserLight = light.AddComponent<Light>();
 
             scene.laserPointerPiece = pointer.AddComponent<InteractableToyPiece>();
@@ -141,34 +138,34 @@ namespace MutatoExample
 
             scene.laserPointer = pointer.AddComponent<LaserPointer>();
             SetToy(scene.laserPointer, true, true, false, light.transform);
-            SetField(scene.laserPointer, "_laserLight", scene.laserLight);
-            SetField(scene.laserPointer, "_laserLightEmitter", emitter);
+            Ship.Set(scene.laserPointer, "_laserLight", scene.laserLight);
+            Ship.Set(scene.laserPointer, "_laserLightEmitter", emitter);
         }
 
         private static void BuildTarget(PetPrototype scene)
         {
-            GameObject target = Child(scene.root, "Target", new Vector3(0f, 0.6f, 2f));
+            GameObject target = Ship.Child(scene.root, "Target", new Vector3(0f, 0.6f, 2f));
             target.transform.localScale = new Vector3(0.3f, 0.3f, 0.3f);
             target.AddComponent<SphereCollider>();
             target.AddComponent<AudioSource>();
-            ParticleSystem particles = Child(target, "Burst", Vector3.zero).AddComponent<ParticleSystem>();
+            ParticleSystem particles = Ship.Child(target, "Burst", Vector3.zero).AddComponent<ParticleSystem>();
 
             scene.target = target.AddComponent<Target>();
-            SetField(scene.target, "_particles", particles);
-            SetField(scene.target, "_startSound", Clip("target start", 0.5f));
-            SetField(scene.target, "_explosion1Sound", Clip("target explosion 1", 1f));
-            SetField(scene.target, "_explosion2Sound", Clip("target explosion 2", 1.5f));
+            Ship.Set(scene.target, "_particles", particles);
+            Ship.Set(scene.target, "_startSound", Ship.Clip("target start", 0.5f));
+            Ship.Set(scene.target, "_explosion1Sound", Ship.Clip("target explosion 1", 1f));
+            Ship.Set(scene.target, "_explosion2Sound", Ship.Clip("target explosion 2", 1.5f));
         }
 
         private static void BuildPlayer(PetPrototype scene)
         {
-            GameObject player = Child(scene.root, "Player", new Vector3(0f, 0f, -1.5f));
-            scene.headset = Child(player, "Headset", new Vector3(0f, 1.6f, 0f)).transform;
+            GameObject player = Ship.Child(scene.root, "Player", new Vector3(0f, 0f, -1.5f));
+            scene.headset = Ship.Child(player, "Headset", new Vector3(0f, 1.6f, 0f)).transform;
             scene.headset.gameObject.AddComponent<Camera>();
 
-            VRHand left = Child(player, "LeftHand", new Vector3(-0.2f, 1.1f, 0.3f)).AddComponent<VRHand>();
+            VRHand left = Ship.Child(player, "LeftHand", new Vector3(-0.2f, 1.1f, 0.3f)).AddComponent<VRHand>();
             left.startingHandType = VRHand.HandType.Left;
-            VRHand right = Child(player, "RightHand", new Vector3(0.2f, 1.1f, 0.3f)).AddComponent<VRHand>();
+            VRHand right = Ship.Child(player, "RightHand", new Vector3(0.2f, 1.1f, 0.3f)).AddComponent<VRHand>();
             right.startingHandType = VRHand.HandType.Right;
             scene.hands = new VRHand[] { left, right };
 
@@ -179,35 +176,22 @@ namespace MutatoExample
 
         private static void SetToy(ToyBase toy, bool canBeAttacked, bool onlyAttackIfHeld, bool checkForVisibility, Transform attackTarget)
         {
-            SetField(toy, "_canBeAttacked", canBeAttacked);
-            SetField(toy, "_onlyAttackIfHeld", onlyAttackIfHeld);
-            SetField(toy, "_checkForVisibility", checkForVisibility);
-            SetField(toy, "_attackTarget", attackTarget);
-            SetField(toy, "_pickUpSounds", new AudioClip[0]);
-            SetField(toy, "_impactSounds", new AudioClip[0]);
-            SetField(toy, "_velocityChangeSounds", new AudioClip[0]);
+            Ship.Set(toy, "_canBeAttacked", canBeAttacked);
+            Ship.Set(toy, "_onlyAttackIfHeld", onlyAttackIfHeld);
+            Ship.Set(toy, "_checkForVisibility", checkForVisibility);
+            Ship.Set(toy, "_attackTarget", attackTarget);
+            Ship.Set(toy, "_pickUpSounds", new AudioClip[0]);
+            Ship.Set(toy, "_impactSounds", new AudioClip[0]);
+            Ship.Set(toy, "_velocityChangeSounds", new AudioClip[0]);
         }
 
         private static void SetToyPieceSounds(InteractableToyPiece piece, AudioClip[] pickUp, AudioClip[] impact, AudioClip[] velocityChange, Transform velocityCheckObject, float velocityChangeThreshold)
         {
-            SetField(piece, "_pickUpSounds", pickUp);
-            SetField(piece, "_impactSounds", impact);
-            SetField(piece, "_velocityChangeSounds", velocityChange);
-            SetField(piece, "_velocityCheckObject", velocityCheckObject);
-            SetField(piece, "_velocityChangeThreshold", velocityChangeThreshold);
-        }
-
-        private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-        {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(parent.transform);
-            child.transform.localPosition = localPosition;
-            return child;
-        }
-
-        private static AudioClip Clip(string name, float seconds)
-        {
-            return AudioClip.Create(name, (int)(seconds * CLIP_FREQUENCY), 1, CLIP_FREQUENCY, false);
+            Ship.Set(piece, "_pickUpSounds", pickUp);
+            Ship.Set(piece, "_impactSounds", impact);
+            Ship.Set(piece, "_velocityChangeSounds", velocityChange);
+            Ship.Set(piece, "_velocityCheckObject", velocityCheckObject);
+            Ship.Set(piece, "_velocityChangeThreshold", velocityChangeThreshold);
         }
 
         private static AudioClip[] Clips(string name, int count, float seconds)
@@ -215,26 +199,9 @@ namespace MutatoExample
             AudioClip[] clips = new AudioClip[count];
             for (int i = 0; i < count; i++)
             {
-                clips[i] = Clip(name + " " + (i + 1), seconds);
+                clips[i] = Ship.Clip(name + " " + (i + 1), seconds);
             }
             return clips;
-        }
-
-        /// <summary>
-        /// Sets a serialized field (private ones too, declared on the type or a base), as a scene load does.
-        /// </summary>
-        private static void SetField(object target, string field, object value)
-        {
-            for (Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
         }
     }
 }
