@@ -7,7 +7,6 @@ namespace Valve.VR
         k_EButton_ApplicationMenu = 1,
         k_EButton_Grip = 2,
         k_EButton_Axis0 = 32,
-        k_EButton_Axis1 = 33,
         k_EButton_SteamVR_Trigger = 33
     }
 

@@ -11,8 +11,7 @@ public class VRHand : MonoBehaviour
     public enum HandType
     {
         Left,
-        Right,
-        Any
+        Right
     }
 
     private class AttachedObject

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, RuntimeAnimatorController and StateMachineBehaviour (the
-// Unity engine cannot be had here): bool parameters and triggers; a controller that the host builds (states with a
-// length and the state that follows, triggers that lead to a state from any state, behaviours per state) drives the
-// current state and calls OnStateEnter/OnStateExit on the state's behaviours.
+// Unity engine cannot be had here): triggers (bool parameters are accepted and unread); a controller that the host
+// builds (states with a length and the state that follows, triggers that lead to a state from any state, behaviours
+// per state) drives the current state and calls OnStateEnter/OnStateExit on the state's behaviours.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -11,8 +11,6 @@ namespace UnityEngine
         [SerializeField]
         private RuntimeAnimatorController _runtimeAnimatorController;
 
-        [System.NonSerialized]
-        private readonly Dictionary<string, bool> _bools = new Dictionary<string, bool>();
         [System.NonSerialized]
         private readonly List<string> _triggers = new List<string>();
         [System.NonSerialized]
@@ -35,14 +33,6 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value)
         {
-            _bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            _bools.TryGetValue(name, out value);
-            return value;
         }
 
         /// <summary>
@@ -58,7 +48,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return StateInfo(_state, _stateTime);
+            return StateInfo(_state);
         }
 
         internal override void EngineUpdate(float deltaTime)
@@ -104,7 +94,7 @@ namespace UnityEngine
         private void GoTo(RuntimeAnimatorController.State state)
         {
             RuntimeAnimatorController.State previous = _state;
-            AnimatorStateInfo previousInfo = StateInfo(previous, _stateTime);
+            AnimatorStateInfo previousInfo = StateInfo(previous);
             _state = state;
             _stateTime = 0f;
             if (previous != null)
@@ -116,35 +106,24 @@ namespace UnityEngine
             }
             foreach (StateMachineBehaviour behaviour in _behaviours[state.name])
             {
-                behaviour.OnStateEnter(this, StateInfo(state, 0f), 0);
+                behaviour.OnStateEnter(this, StateInfo(state), 0);
             }
         }
 
-        private static AnimatorStateInfo StateInfo(RuntimeAnimatorController.State state, float time)
+        private static AnimatorStateInfo StateInfo(RuntimeAnimatorController.State state)
         {
-            return state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(state.name, state.length, time);
+            return state == null ? new AnimatorStateInfo() : new AnimatorStateInfo(state.name);
         }
     }
 
     public struct AnimatorStateInfo
     {
         private readonly string _name;
-        private readonly float _length;
-        private readonly float _time;
 
-        internal AnimatorStateInfo(string name, float length, float time)
+        internal AnimatorStateInfo(string name)
         {
             _name = name;
-            _length = length;
-            _time = time;
         }
-
-        public float length { get { return _length; } }
-
-        /// <summary>
-        /// Whole loops in the integer part, progress in the fraction.
-        /// </summary>
-        public float normalizedTime { get { return _length > 0f ? _time / _length : 0f; } }
 
         /// <summary>
         /// Matches the state's name, bare or with the layer ("Base Layer.Name").

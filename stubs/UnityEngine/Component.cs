@@ -19,25 +19,9 @@ namespace UnityEngine
             get { return _gameObject.transform; }
         }
 
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
-        }
-
-        public bool CompareTag(string tag)
-        {
-            return _gameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return _gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return _gameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)

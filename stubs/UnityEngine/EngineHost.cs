@@ -567,10 +567,10 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A GameObject (or a component's) is copied with its children into the scene (or under the parent),
+        /// A GameObject (or a component's) is copied with its children into the scene,
         /// placed, and woken; any other Object is copied member by member.
         /// </summary>
-        internal static Object Instantiate(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Instantiate(Object original, bool placed, Vector3 position, Quaternion rotation)
         {
             Component originalComponent = original as Component;
             GameObject source = originalComponent != null ? originalComponent.gameObject : original as GameObject;
@@ -595,15 +595,8 @@ namespace UnityEngine
                 root.transform.localPosition = position;
                 root.transform.localRotation = rotation;
             }
-            if (parent != null)
-            {
-                root.transform.SetParent(parent, false);
-            }
-            else
-            {
-                SetInScene(root, true);
-                Activate(root);
-            }
+            SetInScene(root, true);
+            Activate(root);
             return originalComponent != null ? copies[originalComponent] : root;
         }
 
@@ -611,7 +604,6 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name, false);
             copy.layer = source.layer;
-            copy.tag = source.tag;
             copy.SetActiveSilently(source.activeSelf);
             copies[source] = copy;
             copies[source.transform] = copy.transform;

@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (UnityAction listener in _listeners.ToArray())

@@ -20,11 +20,6 @@ namespace UnityEngine
         private Transform _transform;
 
         public int layer;
-        public string tag = "Untagged";
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, true)
         {
@@ -81,11 +76,6 @@ namespace UnityEngine
             _activeSelf = value;
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -99,12 +89,9 @@ namespace UnityEngine
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new Type[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+                if (GetComponent(require.m_Type0) == null)
                 {
-                    if (required != null && GetComponent(required) == null)
-                    {
-                        AddComponent(required);
-                    }
+                    AddComponent(require.m_Type0);
                 }
             }
             Component component = (Component)Activator.CreateInstance(componentType, true);

@@ -1,12 +1,11 @@
 // Stand-in for UnityEngine.Input and KeyCode (the Unity engine cannot be had here): the keyboard is the host's
-// (EngineHost.PressKey/ReleaseKey); a key reads down or up during the frame after the change.
+// (EngineHost.PressKey/ReleaseKey); a key reads up during the frame after its release.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Plus = 43,
         Minus = 45,
         KeypadMinus = 269,
@@ -27,17 +26,11 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> _pressed = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> _down = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> _up = new HashSet<KeyCode>();
 
         public static bool GetKey(KeyCode key)
         {
             return _held.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return _down.Contains(key);
         }
 
         public static bool GetKeyUp(KeyCode key)
@@ -50,15 +43,7 @@ namespace UnityEngine
         /// </summary>
         internal static void NextFrame()
         {
-            _down.Clear();
             _up.Clear();
-            foreach (KeyCode key in _pressed)
-            {
-                if (!_held.Contains(key))
-                {
-                    _down.Add(key);
-                }
-            }
             foreach (KeyCode key in _held)
             {
                 if (!_pressed.Contains(key))
@@ -74,7 +59,6 @@ namespace UnityEngine
         {
             _pressed.Clear();
             _held.Clear();
-            _down.Clear();
             _up.Clear();
         }
     }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public struct NavMeshHit
     {
         public Vector3 position;
-        public bool hit;
     }
 
     public static class NavMesh
@@ -15,7 +14,7 @@ namespace UnityEngine
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }
@@ -39,7 +38,6 @@ namespace UnityEngine
 
         public bool isOnNavMesh { get { return isActiveAndEnabled; } }
         public bool hasPath { get { return _hasPath && !WasOff(); } }
-        public Vector3 destination { get { return _destination; } }
         public Vector3 velocity { get { return WasOff() ? Vector3.zero : _velocity; } }
 
         /// <summary>The distance across the floor to the destination, as it was last measured.</summary>

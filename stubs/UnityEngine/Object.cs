@@ -44,17 +44,12 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)EngineHost.Instantiate(original, null, false, Vector3.zero, Quaternion.identity);
+            return (T)EngineHost.Instantiate(original, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)EngineHost.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)EngineHost.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
+            return (T)EngineHost.Instantiate(original, true, position, rotation);
         }
 
         public static T FindObjectOfType<T>() where T : Object

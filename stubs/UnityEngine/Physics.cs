@@ -22,7 +22,6 @@ namespace UnityEngine
         public bool isKinematic;
         public bool useGravity = true;
         public float mass = 1f;
-        public float drag;
         public float angularDrag = 0.05f;
 
         /// <summary>The change of velocity that a force gives in a mode; none on a kinematic body.</summary>
@@ -85,11 +84,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
 
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
-
         /// <summary>The world axis-aligned box around the collider.</summary>
         public virtual Bounds bounds
         {
@@ -145,8 +139,6 @@ namespace UnityEngine
         public Collider collider { get; private set; }
         public Vector3 relativeVelocity { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit
@@ -155,15 +147,11 @@ namespace UnityEngine
         public Vector3 normal;
         public float distance;
         public Collider collider;
-
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         /// <summary>
         /// The nearest enabled collider in the scene whose world box the ray enters within maxDistance, on a layer of
@@ -213,18 +201,6 @@ namespace UnityEngine
             { 10, "Mixed Reality" }
         };
 
-        public int value;
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            return new LayerMask { value = value };
-        }
-
         public static int NameToLayer(string layerName)
         {
             foreach (KeyValuePair<int, string> layer in _names)
@@ -241,20 +217,6 @@ namespace UnityEngine
         {
             string name;
             return _names.TryGetValue(layer, out name) ? name : "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string layerName in layerNames)
-            {
-                int layer = NameToLayer(layerName);
-                if (layer != -1)
-                {
-                    mask |= 1 << layer;
-                }
-            }
-            return mask;
         }
     }
 }

@@ -83,7 +83,6 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        private Shader _shader;
         private Color _color = Color.white;
         private Texture _mainTexture;
 
@@ -94,21 +93,13 @@ namespace UnityEngine
 
         public Material(Shader shader)
         {
-            _shader = shader;
         }
 
         public Material(Material source)
         {
             name = source.name;
-            _shader = source._shader;
             _color = source._color;
             _mainTexture = source._mainTexture;
-        }
-
-        public Shader shader
-        {
-            get { return _shader; }
-            set { _shader = value; }
         }
 
         public Color color
@@ -213,10 +204,6 @@ namespace UnityEngine
         [SerializeField]
         private Vector3[] _positions = new Vector3[0];
         [SerializeField]
-        private float _startWidth = 1f;
-        [SerializeField]
-        private float _endWidth = 1f;
-        [SerializeField]
         private bool _useWorldSpace = true;
 
         public bool useWorldSpace
@@ -225,16 +212,10 @@ namespace UnityEngine
             set { _useWorldSpace = value; }
         }
 
-        public float startWidth { get { return _startWidth; } }
-
-        public float endWidth { get { return _endWidth; } }
-
         public int positionCount { get { return _positions.Length; } }
 
         public void SetWidth(float start, float end)
         {
-            _startWidth = start;
-            _endWidth = end;
         }
 
         public void SetVertexCount(int count)

@@ -43,12 +43,6 @@ namespace UnityEngine
             set { _localScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return _localRotation.eulerAngles; }
-            set { _localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
