@@ -88,7 +88,7 @@ public class AudioController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Each segment waits for its trigger unless Immediate, then for its delay, then plays its
+	/// Each segment waits for its trigger unless that is None, then for its delay, then plays its
 	/// audio.
 	/// </summary>
 	private IEnumerator ScriptSequence(RobotScriptStaticData scriptStaticData, System.Action finishedCallback)

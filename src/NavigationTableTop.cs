@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Rotating table top with one navigation button per known system and a handle that turns the top
-/// while held.
+/// Rotating table top with one navigation button per known system and the next one, and a handle
+/// that turns the top while held.
 /// </summary>
 public class NavigationTableTop : MonoBehaviour
 {
