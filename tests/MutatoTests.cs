@@ -8,44 +8,13 @@ using Object = UnityEngine.Object;
 
 public class MutatoTests : SceneTest
 {
-	Ship _ship;
 
 	FloorData LabData { get { return GameController.Instance.playerData.GetFloorData(FloorData.FloorID.Lab); } }
-
-	void NewGame()
-	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		Press(_ship.rightHand, _ship.lobby.newGameButton);
-	}
-
-	void RideToLab()
-	{
-		Press(_ship.rightHand, _ship.lobby.elevator.Button(FloorData.FloorID.Lab));
-		EngineHost.Run(2f);
-		Assert.Same(_ship.lab.floor, GameController.Instance.currentFloor);
-	}
 
 	/// <summary>The mutato in nest 0, 1 or 2 (screen 3, 2, 1).</summary>
 	Mutato Nest(int nest)
 	{
-		return Object.FindObjectsOfType<Mutato>().SingleOrDefault(m => m.mutatoPanelData != null && m.mutatoPanelData.spawnPoint == _ship.lab.spawnPoints[nest]);
-	}
-
-	static void Grab(VRHand hand, Mutato mutato)
-	{
-		hand.Hover(mutato.gameObject);
-		EngineHost.Step();
-		hand.PressTrigger();
-		EngineHost.Step();
-	}
-
-	static void Release(VRHand hand)
-	{
-		hand.ReleaseTrigger();
-		EngineHost.Step();
-		hand.Hover(null);
-		EngineHost.Step();
+		return Object.FindObjectsOfType<Mutato>().SingleOrDefault(m => m.mutatoPanelData != null && m.mutatoPanelData.spawnPoint == ship.lab.spawnPoints[nest]);
 	}
 
 	/// <summary>Puts the mutato down on the Lab floor at rest, with the contact the floor sends.</summary>
@@ -53,25 +22,25 @@ public class MutatoTests : SceneTest
 	{
 		mutato.transform.position = position;
 		mutato.GetComponent<Rigidbody>().velocity = Vector3.zero;
-		mutato.SendMessage("OnCollisionStay", new Collision(_ship.lab.floorSurface, Vector3.zero));
+		mutato.SendMessage("OnCollisionStay", new Collision(ship.lab.floorSurface, Vector3.zero));
 	}
 
 	[Fact]
 	public void PanelScreensSpawnNestMutatosThatLeaveAndReturn()
 	{
 		NewGame();
-		RideToLab();
-		Ship.SelectScreenHandles[] screens = _ship.lab.selectScreens;
+		Ride(FloorData.FloorID.Lab, 2f);
+		Ship.SelectScreenHandles[] screens = ship.lab.selectScreens;
 		Assert.Equal(new[] { "Panda", "Elephant", "Locked" }, screens.Select(s => s.nameText.text));
 		Assert.Equal(MutatoData.Type.Panda, Nest(2).data.body);
 		Assert.Equal(MutatoData.Type.Elephant, Nest(1).data.body);
 		Assert.Null(Nest(0));
-		Assert.Equal(_ship.lab.spawnPoints[2].position, Nest(2).transform.position);
+		Assert.Equal(ship.lab.spawnPoints[2].position, Nest(2).transform.position);
 
-		Press(_ship.rightHand, screens[0].nextButton);
+		Press(ship.rightHand, screens[0].nextButton);
 		Assert.Equal("Elephant", screens[0].nameText.text);
 		Assert.Equal(MutatoData.Type.Elephant, Nest(2).data.body);
-		Press(_ship.rightHand, screens[2].nextButton);
+		Press(ship.rightHand, screens[2].nextButton);
 		Assert.Equal("Locked", screens[2].nameText.text);
 
 		GameController.Instance.playerData.UnlockMutato(MutatoData.Type.Bat);
@@ -80,21 +49,21 @@ public class MutatoTests : SceneTest
 		Assert.Equal(MutatoData.Type.Bat, Nest(0).data.body);
 
 		Mutato mutato = Nest(2);
-		Grab(_ship.rightHand, mutato);
-		Assert.Same(mutato.gameObject, _ship.rightHand.currentAttachedObject);
+		Grab(ship.rightHand, mutato);
+		Assert.Same(mutato.gameObject, ship.rightHand.currentAttachedObject);
 		Assert.Contains(mutato.data, LabData.mutatoDatas);
-		Press(_ship.leftHand, screens[0].nextButton);
+		Press(ship.leftHand, screens[0].nextButton);
 		Assert.Equal("Elephant", screens[0].nameText.text);
 
-		Release(_ship.rightHand);
+		Release(ship.rightHand);
 		Land(mutato, new Vector3(1f, Ship.LAB_HEIGHT, 0f));
 		EngineHost.Run(1f);
-		Assert.True(Vector3.Distance(mutato.transform.position, _ship.lab.jumpPoint.position) < 1.8f);
+		Assert.True(Vector3.Distance(mutato.transform.position, ship.lab.jumpPoint.position) < 1.8f);
 		EngineHost.Run(6f);
-		Assert.Equal(_ship.lab.spawnPoints[2].position, mutato.transform.position);
+		Assert.Equal(ship.lab.spawnPoints[2].position, mutato.transform.position);
 		Assert.True(mutato.isPanelMutatoInNest);
 		Assert.DoesNotContain(mutato.data, LabData.mutatoDatas);
-		Press(_ship.rightHand, screens[0].nextButton);
+		Press(ship.rightHand, screens[0].nextButton);
 		Assert.Equal("Bat", screens[0].nameText.text);
 		Assert.Equal(MutatoData.Type.Bat, Nest(2).data.body);
 	}
@@ -107,31 +76,31 @@ public class MutatoTests : SceneTest
 		{
 			LabData.AddMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda));
 		}
-		RideToLab();
-		AudioSource globalAudio = _ship.globalAudio.GetComponent<AudioSource>();
+		Ride(FloorData.FloorID.Lab, 2f);
+		AudioSource globalAudio = ship.globalAudio.GetComponent<AudioSource>();
 		Assert.False(globalAudio.isPlaying);
 
 		Mutato mutato = Nest(1);
-		Grab(_ship.rightHand, mutato);
+		Grab(ship.rightHand, mutato);
 		Assert.True(globalAudio.isPlaying);
-		Assert.Null(_ship.rightHand.currentAttachedObject);
+		Assert.Null(ship.rightHand.currentAttachedObject);
 		Assert.True(mutato.isPanelMutatoInNest);
 		Assert.Equal(5, LabData.mutatoDatas.Count);
-		Release(_ship.rightHand);
+		Release(ship.rightHand);
 
 		// Two floor mutatos touching breed nothing: the sound again.
 		EngineHost.Run(1f);
 		Assert.False(globalAudio.isPlaying);
 		Mutato[] floorMutatos = Children();
-		Grab(_ship.rightHand, floorMutatos[0]);
-		Grab(_ship.leftHand, floorMutatos[1]);
+		Grab(ship.rightHand, floorMutatos[0]);
+		Grab(ship.leftHand, floorMutatos[1]);
 		floorMutatos[0].SendMessage("OnTriggerEnter", floorMutatos[1].GetComponent<Collider>());
 		EngineHost.Run(0.5f);
 		Assert.True(globalAudio.isPlaying);
 		Assert.Equal(5, Children().Length);
 		Assert.Equal(5, LabData.mutatoDatas.Count);
-		Release(_ship.rightHand);
-		Release(_ship.leftHand);
+		Release(ship.rightHand);
+		Release(ship.leftHand);
 	}
 
 	[Fact]
@@ -140,7 +109,7 @@ public class MutatoTests : SceneTest
 		NewGame();
 		LabData.AddMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda));
 		LabData.AddMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Bat));
-		RideToLab();
+		Ride(FloorData.FloorID.Lab, 2f);
 		Mutato panda = Object.FindObjectsOfType<Mutato>().Single(m => !m.isPanelMutato && m.data.body == MutatoData.Type.Panda);
 		Mutato bat = Object.FindObjectsOfType<Mutato>().Single(m => !m.isPanelMutato && m.data.body == MutatoData.Type.Bat);
 
@@ -165,21 +134,21 @@ public class MutatoTests : SceneTest
 		// The eyes follow the headset in front of a nest mutato, and keep within 30 degrees of rest when it is behind.
 		Mutato nest = Nest(2);
 		Transform eye = nest.transform.Find("Skeleton/root/l_eye");
-		_ship.head.position = nest.transform.position + new Vector3(0.5f, 0.4f, 2f);
+		ship.head.position = nest.transform.position + new Vector3(0.5f, 0.4f, 2f);
 		EngineHost.Run(3f);
 		Assert.True(EyeAngleToHead(eye) < 1f);
-		_ship.head.position = nest.transform.position + new Vector3(0f, 0.5f, -2f);
+		ship.head.position = nest.transform.position + new Vector3(0f, 0.5f, -2f);
 		EngineHost.Run(3f);
 		Assert.InRange(Quaternion.Angle(Quaternion.Euler(0f, 90f, -90f), eye.localRotation), 0f, 30.5f);
 
 		// Held: distressed, behaviours stopped.
 		AudioSource audio = panda.GetComponent<AudioSource>();
 		Assert.False(audio.isPlaying);
-		Grab(_ship.rightHand, panda);
+		Grab(ship.rightHand, panda);
 		Assert.True(audio.isPlaying);
 		Assert.False(panda.behaviourManager.isPlaying);
-		_ship.rightHand.transform.rotation = Quaternion.Euler(70f, 0f, 20f);
-		Release(_ship.rightHand);
+		ship.rightHand.transform.rotation = Quaternion.Euler(70f, 0f, 20f);
+		Release(ship.rightHand);
 		EngineHost.Run(1f);
 		Assert.False(audio.isPlaying);
 
@@ -196,7 +165,7 @@ public class MutatoTests : SceneTest
 		Assert.True(Vector3.Distance(landing, panda.transform.position) > 0.2f);
 
 		// A slow hand does nothing; a fast swat with the hand closed knocks it away.
-		VRHand hand = _ship.leftHand;
+		VRHand hand = ship.leftHand;
 		hand.PressTrigger();
 		EngineHost.Run(0.3f);
 		Assert.True(hand.GetComponent<Collider>().enabled);
@@ -218,13 +187,13 @@ public class MutatoTests : SceneTest
 
 		// Hitting something while fast plays the hit sound.
 		Assert.False(audio.isPlaying);
-		panda.SendMessage("OnCollisionEnter", new Collision(_ship.lab.floorSurface, body.velocity));
+		panda.SendMessage("OnCollisionEnter", new Collision(ship.lab.floorSurface, body.velocity));
 		Assert.True(audio.isPlaying);
 	}
 
 	float EyeAngleToHead(Transform eye)
 	{
-		Quaternion look = Quaternion.LookRotation((_ship.head.position - eye.position).normalized) * Quaternion.Euler(0f, 90f, -90f);
+		Quaternion look = Quaternion.LookRotation((ship.head.position - eye.position).normalized) * Quaternion.Euler(0f, 90f, -90f);
 		return Quaternion.Angle(eye.rotation, look);
 	}
 
@@ -232,10 +201,10 @@ public class MutatoTests : SceneTest
 	public void TwoHeldMutatosTouchingBreedAChild()
 	{
 		NewGame();
-		RideToLab();
+		Ride(FloorData.FloorID.Lab, 2f);
 		Mutato panda = Nest(2), elephant = Nest(1);
-		Grab(_ship.rightHand, panda);
-		Grab(_ship.leftHand, elephant);
+		Grab(ship.rightHand, panda);
+		Grab(ship.leftHand, elephant);
 		panda.transform.position = new Vector3(0.2f, Ship.LAB_HEIGHT + 1f, 1f);
 		elephant.transform.position = new Vector3(-0.2f, Ship.LAB_HEIGHT + 1f, 1f);
 		panda.SendMessage("OnTriggerEnter", elephant.GetComponent<Collider>());
@@ -256,14 +225,14 @@ public class MutatoTests : SceneTest
 		Assert.NotEqual(new Vector3(0f, Ship.LAB_HEIGHT, 0f), child.transform.position);
 
 		// The debug breeder breeds the two held mutatos that enter it.
-		_ship.lab.debugBreeder.SendMessage("OnTriggerEnter", panda.GetComponent<Collider>());
-		_ship.lab.debugBreeder.SendMessage("OnTriggerEnter", elephant.GetComponent<Collider>());
+		ship.lab.debugBreeder.SendMessage("OnTriggerEnter", panda.GetComponent<Collider>());
+		ship.lab.debugBreeder.SendMessage("OnTriggerEnter", elephant.GetComponent<Collider>());
 		EngineHost.Step();
 		Mutato second = Children().Single(m => m != child);
 		AssertChildOf(second.data, panda.data, elephant.data);
 		Assert.Equal(4, LabData.mutatoDatas.Count);
-		Release(_ship.rightHand);
-		Release(_ship.leftHand);
+		Release(ship.rightHand);
+		Release(ship.leftHand);
 	}
 
 	static Mutato[] Children()
@@ -285,7 +254,7 @@ public class MutatoTests : SceneTest
 	public void TexturesAreSavedReadBackAndDeletedWhenUnused()
 	{
 		NewGame();
-		RideToLab();
+		Ride(FloorData.FloorID.Lab, 2f);
 		string folder = Path.Combine(persistentPath, "Textures", GameController.Instance.saveManager.activeSavedGameData.id);
 		string pandaFile = TextureFile(folder, Nest(2).data);
 		Assert.Equal(new[] { pandaFile, TextureFile(folder, Nest(1).data) }.OrderBy(f => f), Directory.GetFiles(folder).OrderBy(f => f));
@@ -297,8 +266,8 @@ public class MutatoTests : SceneTest
 		var marked = new Texture2D(4, 4);
 		marked.SetPixels32(Enumerable.Repeat(new Color32(10, 200, 30, 255), 16).ToArray());
 		File.WriteAllBytes(pandaFile, marked.EncodeToPNG());
-		Press(_ship.rightHand, _ship.lab.selectScreens[0].nextButton);
-		Press(_ship.rightHand, _ship.lab.selectScreens[0].nextButton);
+		Press(ship.rightHand, ship.lab.selectScreens[0].nextButton);
+		Press(ship.rightHand, ship.lab.selectScreens[0].nextButton);
 		Mutato panda = Nest(2);
 		Assert.Equal(MutatoData.Type.Panda, panda.data.body);
 		Assert.Equal(4, panda.texture.width);
@@ -306,20 +275,20 @@ public class MutatoTests : SceneTest
 
 		// A child's texture is kept while it lives on the floor and deleted with it.
 		Mutato elephant = Nest(1);
-		Grab(_ship.rightHand, panda);
-		Grab(_ship.leftHand, elephant);
+		Grab(ship.rightHand, panda);
+		Grab(ship.leftHand, elephant);
 		panda.SendMessage("OnTriggerEnter", elephant.GetComponent<Collider>());
 		EngineHost.Run(0.5f);
 		Mutato child = Children().Single();
 		string childFile = TextureFile(folder, child.data);
 		Assert.True(File.Exists(childFile));
-		_ship.deadZone.SendMessage("OnTriggerEnter", child.GetComponent<Collider>());
+		ship.deadZone.SendMessage("OnTriggerEnter", child.GetComponent<Collider>());
 		EngineHost.Run(2.5f);
 		Assert.True(child == null);
 		Assert.False(File.Exists(childFile));
 		Assert.True(File.Exists(pandaFile));
-		Release(_ship.rightHand);
-		Release(_ship.leftHand);
+		Release(ship.rightHand);
+		Release(ship.leftHand);
 	}
 
 	static string TextureFile(string folder, MutatoData data)

@@ -6,32 +6,8 @@ using Xunit;
 
 public class OrderAndStoreTests : SceneTest
 {
-	private Ship _ship;
-
-	private GameController Game => _ship.gameController;
-	private PlayerData Player => _ship.gameController.playerData;
-
-	private void StartGame(FloorData.FloorID floorID)
-	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		Press(_ship.rightHand, _ship.lobby.newGameButton);
-		Press(_ship.rightHand, _ship.lobby.elevator.Button(floorID));
-		EngineHost.Run(3f);
-		Assert.Equal(floorID, Game.currentFloor.floorID);
-	}
-
-	private Mutato Spawn(MutatoData data)
-	{
-		Mutato mutato = null;
-		Vector3 position = Game.currentFloor.transform.position + new Vector3(1f, 0f, 0f);
-		Game.StartCoroutine(Game.SpawnMutato(data, position, Quaternion.identity, true, null, false, m => mutato = m));
-		for (int i = 0; i < 30 && mutato == null; i++)
-		{
-			EngineHost.Step();
-		}
-		return mutato;
-	}
+	private GameController Game => ship.gameController;
+	private PlayerData Player => ship.gameController.playerData;
 
 	/// <summary>
 	/// Grabs the mutato with the right hand and lets go; when thrown, the machine's trigger is touched at once,
@@ -39,7 +15,7 @@ public class OrderAndStoreTests : SceneTest
 	/// </summary>
 	private void Drop(Mutato mutato, Component into, bool thrown = true)
 	{
-		VRHand hand = _ship.rightHand;
+		VRHand hand = ship.rightHand;
 		hand.Hover(mutato.gameObject);
 		EngineHost.Step();
 		hand.PressTrigger();
@@ -90,20 +66,21 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void OrderHandInTakesAMatchingMutatoAndEjectsAWrongOne()
 	{
-		StartGame(FloorData.FloorID.Lab);
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
 		List<MissionData> orders = Player.currentSystemData.orders;
 		Assert.Equal(3, orders.Count);
 		for (int i = 0; i < 3; i++)
 		{
-			Assert.NotEqual(string.Empty, _ship.lab.orderHandIns[i].requirementsText.text);
-			Assert.Equal(MutatoOrderScreen.GetRequirementsText(orders[i]), _ship.lab.orderHandIns[i].requirementsText.text);
-			Assert.Equal(orders[i].GetCurrencyValue().ToString(), _ship.lab.orderHandIns[i].rewardText.text);
+			Assert.NotEqual(string.Empty, ship.lab.orderHandIns[i].requirementsText.text);
+			Assert.Equal(MutatoOrderScreen.GetRequirementsText(orders[i]), ship.lab.orderHandIns[i].requirementsText.text);
+			Assert.Equal(orders[i].GetCurrencyValue().ToString(), ship.lab.orderHandIns[i].rewardText.text);
 		}
 
 		MissionData order = orders[1];
 		int currency = Player.currency;
-		Ship.OrderHandInHandles handIn = _ship.lab.orderHandIns[1];
-		Mutato wrong = Spawn(MutatoData.GetParentMutatoData(MutatoData.Type.Bat));
+		Ship.OrderHandInHandles handIn = ship.lab.orderHandIns[1];
+		Mutato wrong = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Bat), Vector3.right);
 		Drop(wrong, handIn.handIn);
 		EngineHost.Run(0.5f);
 		Assert.Equal(handIn.handIn.transform.position, wrong.transform.position);
@@ -114,7 +91,7 @@ public class OrderAndStoreTests : SceneTest
 		Assert.Same(order, orders[1]);
 		Assert.Equal(currency, Player.currency);
 
-		Mutato right = Spawn(Matching(order));
+		Mutato right = SpawnMutato(Matching(order), Vector3.right);
 		Drop(right, handIn.handIn);
 		EngineHost.Run(3f);
 		Assert.True(right == null);
@@ -129,25 +106,27 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void BankScreenFollowsTheCurrency()
 	{
-		StartGame(FloorData.FloorID.Lab);
-		Assert.Equal("500", _ship.lab.currencyText.text);
-		Press(_ship.rightHand, _ship.lab.storeBuyButton);
-		Assert.Equal("450", _ship.lab.currencyText.text);
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Assert.Equal("500", ship.lab.currencyText.text);
+		Press(ship.rightHand, ship.lab.storeBuyButton);
+		Assert.Equal("450", ship.lab.currencyText.text);
 		Player.AddCurrency(25);
-		Assert.Equal("475", _ship.lab.currencyText.text);
+		Assert.Equal("475", ship.lab.currencyText.text);
 	}
 
 	[Fact]
 	public void StoreSellsFloorObjectsAndTheSystemsLockedSpecies()
 	{
-		StartGame(FloorData.FloorID.Lab);
-		Ship.LabHandles lab = _ship.lab;
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Ship.LabHandles lab = ship.lab;
 		MutatoData.Type species = Player.currentSystemData.systemMutatoType;
 		Assert.DoesNotContain(species, Player.unlockedMutatos);
 		Assert.Equal("Ball", lab.storeTitleText.text);
 		Assert.Equal("50", lab.storePriceText.text);
 
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.Equal(450, Player.currency);
 		Assert.Equal(1, Player.GetPurchaseCount("ball"));
 		EngineHost.Step();
@@ -166,13 +145,13 @@ public class OrderAndStoreTests : SceneTest
 		Assert.False(ball.GetComponent<Rigidbody>().isKinematic);
 		Assert.Single(Player.GetFloorData(FloorData.FloorID.Lab).GetFloorObjectDatas(new List<ObjectType> { ObjectType.Decoration }, null));
 
-		Press(_ship.rightHand, lab.storeNextButton);
-		Press(_ship.rightHand, lab.storeNextButton);
-		Press(_ship.rightHand, lab.storeNextButton);
+		Press(ship.rightHand, lab.storeNextButton);
+		Press(ship.rightHand, lab.storeNextButton);
+		Press(ship.rightHand, lab.storeNextButton);
 		Assert.Equal(species + " Mutato", lab.storeTitleText.text);
 		Assert.Equal("200", lab.storePriceText.text);
 		int mutatos = Player.GetFloorData(FloorData.FloorID.Lab).mutatoDatas.Count;
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.Equal(250, Player.currency);
 		Assert.Contains(species, Player.unlockedMutatos);
 		EngineHost.Run(3f);
@@ -187,12 +166,13 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void TransporterSendsAMutatoToTheChosenFloor()
 	{
-		StartGame(FloorData.FloorID.Lab);
-		Mutato mutato = Spawn(MutatoData.GetParentMutatoData(MutatoData.Type.Panda));
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Mutato mutato = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), Vector3.right);
 		MutatoData data = mutato.data;
-		Drop(mutato, _ship.lab.transporter.transporter);
+		Drop(mutato, ship.lab.transporter.transporter);
 		EngineHost.Run(0.5f);
-		Press(_ship.rightHand, _ship.lab.transporter.Button(FloorData.FloorID.CargoHold));
+		Press(ship.rightHand, ship.lab.transporter.Button(FloorData.FloorID.CargoHold));
 		EngineHost.Run(1.5f);
 		Assert.True(mutato == null);
 		Assert.DoesNotContain(data, Player.GetFloorData(FloorData.FloorID.Lab).mutatoDatas);
@@ -202,9 +182,10 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void CargoHoldCratesFillTheMissionsAndThePalletHides()
 	{
-		StartGame(FloorData.FloorID.CargoHold);
+		NewGame();
+		Ride(FloorData.FloorID.CargoHold);
 		PlanetData planet = Player.currentSystemData.GetPlanetDataWithMissions();
-		Ship.CrateHandles[] crates = _ship.cargoHold.crates;
+		Ship.CrateHandles[] crates = ship.cargoHold.crates;
 		int active = planet.missionDatas.Count * 2;
 		for (int i = 0; i < crates.Length; i++)
 		{
@@ -215,7 +196,7 @@ public class OrderAndStoreTests : SceneTest
 			}
 		}
 
-		Mutato wrong = Spawn(MutatoData.GetParentMutatoData(MutatoData.Type.Bat));
+		Mutato wrong = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Bat), Vector3.right);
 		Assert.False(Game.missionController.DoesMutatoMeetMissionRequirements(wrong.data, planet.missionDatas[0]));
 		Drop(wrong, crates[0].crate, false);
 		EngineHost.Run(1.5f);
@@ -226,12 +207,12 @@ public class OrderAndStoreTests : SceneTest
 
 		for (int i = 0; i < active; i++)
 		{
-			Mutato mutato = Spawn(Matching(planet.missionDatas[i / 2]));
+			Mutato mutato = SpawnMutato(Matching(planet.missionDatas[i / 2]), Vector3.right);
 			Drop(mutato, crates[i].crate, false);
 			EngineHost.Run(0.5f);
 			Assert.True(mutato == null);
 			Assert.True(crates[i].crate.IsCrateFilled());
-			Assert.Equal(i < active - 1, _ship.cargoHold.missionPallette.gameObject.activeSelf);
+			Assert.Equal(i < active - 1, ship.cargoHold.missionPallette.gameObject.activeSelf);
 		}
 	}
 
@@ -240,10 +221,11 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void StoreRefusesWhatItCannotSellAndSpitsOutWhatIsThrownIn()
 	{
-		StartGame(FloorData.FloorID.Lab);
-		Ship.LabHandles lab = _ship.lab;
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Ship.LabHandles lab = ship.lab;
 		Player.RemoveCurrency(460);
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		EngineHost.Run(2.5f);
 		Assert.Equal(40, Player.currency);
 		Assert.Equal(0, Player.GetPurchaseCount("ball"));
@@ -252,27 +234,27 @@ public class OrderAndStoreTests : SceneTest
 		Player.AddCurrency(1000);
 		AudioSource audio = lab.store.transform.Find("AudioSource").GetComponent<AudioSource>();
 		Game.maxObjectsPerFloor = 0;
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.True(audio.isPlaying);
 		Assert.Equal(1040, Player.currency);
 		Assert.Equal(0, Player.GetPurchaseCount("ball"));
 
 		Game.maxMutatosPerFloor = 0;
-		Press(_ship.rightHand, lab.storeNextButton);
-		Press(_ship.rightHand, lab.storeNextButton);
+		Press(ship.rightHand, lab.storeNextButton);
+		Press(ship.rightHand, lab.storeNextButton);
 		Assert.EndsWith(" Mutato", lab.storeTitleText.text);
 		EngineHost.Run(1f);
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.True(audio.isPlaying);
 		Assert.Equal(1040, Player.currency);
 		Assert.Equal(2, Player.unlockedMutatos.Count);
 
 		Game.maxMutatosPerFloor = 5;
-		Mutato mutato = Spawn(MutatoData.GetParentMutatoData(MutatoData.Type.Panda));
+		Mutato mutato = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), Vector3.right);
 		Drop(mutato, lab.store);
 		EngineHost.Run(0.5f);
 		Assert.Equal(lab.store.transform.position, mutato.transform.position);
-		Press(_ship.rightHand, lab.storeBuyButton);
+		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.Equal(1040, Player.currency);
 		EngineHost.Run(0.8f);
 		Assert.False(IsKinematic(mutato));
@@ -285,8 +267,7 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void RequirementsCheckThePartsSpeciesTagsAndTypes()
 	{
-		_ship = Ship.Build();
-		EngineHost.Step();
+		StartShip();
 		MissionController missions = Game.missionController;
 		MutatoData panda = MutatoData.GetParentMutatoData(MutatoData.Type.Panda);
 		MutatoData elephant = MutatoData.GetParentMutatoData(MutatoData.Type.Elephant);
@@ -312,7 +293,8 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void GeneratedOrdersAndMissionsAskForWhatIsUnlocked()
 	{
-		StartGame(FloorData.FloorID.Lobby);
+		NewGame();
+		Ride(FloorData.FloorID.Lobby);
 		MissionController missions = Game.missionController;
 		for (int i = 0; i < 10; i++)
 		{
@@ -342,7 +324,8 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void CompletedOrderPaysAndIsReplacedByOneAskingAsMuch()
 	{
-		StartGame(FloorData.FloorID.Lobby);
+		NewGame();
+		Ride(FloorData.FloorID.Lobby);
 		List<MissionData> orders = Player.currentSystemData.orders;
 		MissionData other = orders[2];
 		bool askedAsMuch = false;
@@ -375,7 +358,8 @@ public class OrderAndStoreTests : SceneTest
 	[Fact]
 	public void StoreOffersItemsWhoseRequirementsAreMetAndPricesTheSpecies()
 	{
-		StartGame(FloorData.FloorID.Lobby);
+		NewGame();
+		Ride(FloorData.FloorID.Lobby);
 		Assert.Equal(new[] { "ball", "bed", null }, Ids());
 		StoreItemStaticData offer = StoreItemStaticData.GetAvailableStoreItemStaticData()[2];
 		Assert.Equal(ObjectType.Mutato, offer.type);

@@ -239,7 +239,7 @@ public class PetPrototypeTests : SceneTest
 		hand.Hover(null);
 	}
 
-	private static void Release(VRHand hand)
+	private static new void Release(VRHand hand)
 	{
 		hand.ReleaseTrigger();
 		EngineHost.Step();

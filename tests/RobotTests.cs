@@ -60,9 +60,7 @@ public class RobotTests : SceneTest
 	[Fact]
 	public void NewGameTutorialWaitsForTheLabTriggerThenSpeaksAndStaysAtLab1()
 	{
-		Ship ship = Ship.Build();
-		EngineHost.Step();
-		Press(ship.rightHand, ship.lobby.newGameButton);
+		NewGame();
 		EngineHost.Run(3f);
 		Assert.Contains("Playing: Tutorial/Lab1", log.ToString());
 		Assert.Contains("Still Waiting", log.ToString());
@@ -79,14 +77,11 @@ public class RobotTests : SceneTest
 	[Fact]
 	public void TutorialFromNoneAdvancesOnPickUpsAndIsSaved()
 	{
-		Ship ship = Ship.Build();
-		EngineHost.Step();
-		Press(ship.rightHand, ship.lobby.newGameButton);
+		NewGame();
 		string file = Directory.GetFiles(Path.Combine(persistentPath, "Saves")).Single();
 		File.WriteAllText(file, File.ReadAllText(file).Replace("\"Lab1\"", "\"None\""));
 		EngineHost.NewScene();
-		ship = Ship.Build();
-		EngineHost.Step();
+		StartShip();
 		Press(ship.rightHand, ship.lobby.loadGameButton);
 		SavedGameData save = ship.saveManager.activeSavedGameData;
 		Assert.Equal(TutorialStep.None, save.tutorialStep);

@@ -17,20 +17,6 @@ public class SaveAndElevatorTests : SceneTest
 
 	private string SavesDir { get { return Path.Combine(persistentPath, "Saves"); } }
 
-	private static Ship StartShip()
-	{
-		Ship ship = Ship.Build();
-		EngineHost.Step();
-		return ship;
-	}
-
-	private static Ship NewGame(bool creative = false)
-	{
-		Ship ship = StartShip();
-		Press(ship.rightHand, creative ? ship.lobby.newCreativeGameButton : ship.lobby.newGameButton);
-		return ship;
-	}
-
 	private static SavedGameData Read(string json)
 	{
 		SavedGameData data = new SavedGameData();
@@ -77,7 +63,7 @@ public class SaveAndElevatorTests : SceneTest
 	{
 		Directory.CreateDirectory(SavesDir);
 		File.WriteAllText(Path.Combine(SavesDir, "Game_1"), MINIMAL_SAVE + "}");
-		Ship ship = StartShip();
+		StartShip();
 
 		Assert.Equal("Game_1", Assert.Single(ship.saveManager.savedGameDatas).fileName);
 		Assert.StartsWith("Game_1\n", ship.lobby.savedGameText.text);
@@ -96,7 +82,7 @@ public class SaveAndElevatorTests : SceneTest
 	[InlineData(true)]
 	public void NewGameFromTheGameScreen(bool creative)
 	{
-		Ship ship = NewGame(creative);
+		NewGame(creative);
 		SavedGameData game = ship.saveManager.activeSavedGameData;
 		PlayerData data = game.playerData;
 
@@ -119,7 +105,7 @@ public class SaveAndElevatorTests : SceneTest
 	[Fact]
 	public void LoadingASavedGameBringsItBackEqual()
 	{
-		Ship ship = NewGame();
+		NewGame();
 		PlayerData data = ship.saveManager.activeSavedGameData.playerData;
 		MutatoData mutato = Cross(MutatoData.Type.Panda, MutatoData.Type.Bat, new Vector3(0.5f, 10f, -0.25f));
 		data.GetFloorData(FloorData.FloorID.Lab).AddMutato(mutato);
@@ -136,7 +122,7 @@ public class SaveAndElevatorTests : SceneTest
 		File.WriteAllBytes(Path.Combine(textures, "0123456789abcdef0123456789abcdef.png"), new byte[] { 1 });
 
 		EngineHost.NewScene();
-		ship = StartShip();
+		StartShip();
 		Assert.False(ElevatorOn(ship.lobby.elevator));
 		Assert.Equal(0, Assert.Single(ship.saveManager.savedGameDatas).version);
 		Press(ship.rightHand, ship.lobby.loadGameButton);
@@ -152,7 +138,7 @@ public class SaveAndElevatorTests : SceneTest
 	[Fact]
 	public void AutosaveWritesAFlaggedChangeAfterTheInterval()
 	{
-		Ship ship = NewGame();
+		NewGame();
 		float interval = ship.gameController.autoSaveIntervalSeconds;
 		string file = Path.Combine(SavesDir, ship.saveManager.activeSavedGameData.fileName);
 		FloorData lab = ship.saveManager.activeSavedGameData.playerData.GetFloorData(FloorData.FloorID.Lab);
@@ -192,7 +178,7 @@ public class SaveAndElevatorTests : SceneTest
 	[Fact]
 	public void ElevatorRidesToAFloorWithItsMutatosAndObjects()
 	{
-		Ship ship = NewGame();
+		NewGame();
 		PlayerData data = ship.saveManager.activeSavedGameData.playerData;
 		MutatoData saved = Cross(MutatoData.Type.Panda, MutatoData.Type.Elephant, Vector3.zero);
 		data.GetFloorData(FloorData.FloorID.Lab).AddMutato(saved);
@@ -230,7 +216,7 @@ public class SaveAndElevatorTests : SceneTest
 	[Fact]
 	public void SavedGameDataRoundTripsThroughJsonText()
 	{
-		Ship ship = NewGame(true);
+		NewGame(true);
 		SavedGameData game = ship.saveManager.activeSavedGameData;
 		PlayerData data = game.playerData;
 		data.GetFloorData(FloorData.FloorID.Lab).AddMutato(Cross(MutatoData.Type.Bat, MutatoData.Type.Crab, new Vector3(0.1f, 10.7f, -0.3f)));
@@ -268,7 +254,7 @@ public class SaveAndElevatorTests : SceneTest
 	[Fact]
 	public void PlayerDataCurrencyAndUnlocksRaiseTheirEvents()
 	{
-		Ship ship = NewGame();
+		NewGame();
 		PlayerData data = ship.saveManager.activeSavedGameData.playerData;
 		int currencyEvents = 0, unlockEvents = 0;
 		PlayerData.OnCurrencyChanged += () => currencyEvents++;

@@ -10,42 +10,15 @@ using Object = UnityEngine.Object;
 
 public class ShipPiecesTests : SceneTest
 {
-	Ship _ship;
-
 	PlayerData Player { get { return GameController.Instance.playerData; } }
-
-	void NewGame()
-	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		Press(_ship.rightHand, _ship.lobby.newGameButton);
-		EngineHost.Run(1f);
-	}
-
-	void Ride(FloorData.FloorID floorID)
-	{
-		var panels = new[] { _ship.lobby.elevator, _ship.lab.elevator, _ship.cargoHold.elevator, _ship.navigationRoom.elevator };
-		Press(_ship.rightHand, panels[(int)GameController.Instance.currentFloor.floorID - 1].Button(floorID));
-		EngineHost.Run(3f);
-		Assert.Equal(floorID, GameController.Instance.currentFloor.floorID);
-	}
-
-	Mutato SpawnFree(MutatoData.Type type, Vector3 localPosition)
-	{
-		Mutato spawned = null;
-		Floor floor = GameController.Instance.currentFloor;
-		GameController.Instance.StartCoroutine(GameController.Instance.SpawnMutato(MutatoData.GetParentMutatoData(type),
-			floor.transform.TransformPoint(localPosition), Quaternion.identity, true, null, false, m => spawned = m));
-		EngineHost.Run(0.5f);
-		return spawned;
-	}
 
 	[Fact]
 	public void NavigationTableShowsTheSystemAndTravels()
 	{
 		NewGame();
+		EngineHost.Run(1f);
 		Ride(FloorData.FloorID.Navigation);
-		Ship.NavigationRoomHandles nav = _ship.navigationRoom;
+		Ship.NavigationRoomHandles nav = ship.navigationRoom;
 		Assert.True(nav.navigationButtons[0].gameObject.activeSelf);
 		Assert.False(nav.navigationButtons[2].gameObject.activeSelf);
 
@@ -59,64 +32,66 @@ public class ShipPiecesTests : SceneTest
 		EngineHost.Run(1f);
 		Assert.Equal((Time.frameCount - frame) * 0.0125 * first.orbitSpeed, Quaternion.Angle(before, ring.localRotation), 0.05);
 
-		Press(_ship.rightHand, nav.navigationButtons[1]);
-		Press(_ship.rightHand, nav.gotoSystemButton);
+		Press(ship.rightHand, nav.navigationButtons[1]);
+		Press(ship.rightHand, nav.gotoSystemButton);
 		Assert.Equal(2, Player.systemDatas.Count);
 		Assert.Equal(1, Player.currentSystemIndex);
-		Press(_ship.rightHand, nav.gotoSystemButton);
-		Press(_ship.rightHand, nav.navigationButtons[0]);
-		Press(_ship.rightHand, nav.gotoSystemButton);
+		Press(ship.rightHand, nav.gotoSystemButton);
+		Press(ship.rightHand, nav.navigationButtons[0]);
+		Press(ship.rightHand, nav.gotoSystemButton);
 		Assert.Equal(2, Player.systemDatas.Count);
 		Assert.Equal(0, Player.currentSystemIndex);
 
 		Transform top = nav.tableTop.transform;
-		_ship.rightHand.Hover(top.gameObject);
-		_ship.rightHand.PressTrigger();
+		ship.rightHand.Hover(top.gameObject);
+		ship.rightHand.PressTrigger();
 		EngineHost.Step();
 		EngineHost.Step();
-		Assert.Same(nav.handle, _ship.rightHand.currentAttachedObject);
-		_ship.rightHand.transform.position = top.position + new Vector3(1f, 0.5f, 0f);
+		Assert.Same(nav.handle, ship.rightHand.currentAttachedObject);
+		ship.rightHand.transform.position = top.position + new Vector3(1f, 0.5f, 0f);
 		EngineHost.Step();
 		Assert.True(Quaternion.Angle(Quaternion.Euler(0f, 90f, 0f), top.rotation) < 1f);
-		_ship.rightHand.ReleaseTrigger();
+		ship.rightHand.ReleaseTrigger();
 		EngineHost.Step();
 		EngineHost.Step();
-		Assert.Null(_ship.rightHand.currentAttachedObject);
+		Assert.Null(ship.rightHand.currentAttachedObject);
 	}
 
 	[Fact]
 	public void EvacuationOpensTheDoorsMovesFreeMutatosOutAndCloses()
 	{
 		NewGame();
+		EngineHost.Run(1f);
 		Ride(FloorData.FloorID.Lab);
-		Mutato free = SpawnFree(MutatoData.Type.Panda, new Vector3(0.5f, 0f, -1f));
-		Assert.False(_ship.lab.blastDoors.isOpen);
-		Press(_ship.rightHand, _ship.lab.evacButton);
-		Assert.True(_ship.lab.blastDoors.isOpen);
+		Mutato free = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), new Vector3(0.5f, 0f, -1f), 0.5f);
+		Assert.False(ship.lab.blastDoors.isOpen);
+		Press(ship.rightHand, ship.lab.evacButton);
+		Assert.True(ship.lab.blastDoors.isOpen);
 		EngineHost.Run(2.2f);
-		Assert.True(Vector3.Distance(free.transform.position, _ship.lab.evacTarget.position) <= 0.51f);
+		Assert.True(Vector3.Distance(free.transform.position, ship.lab.evacTarget.position) <= 0.51f);
 		Assert.False(free.GetComponent<Rigidbody>().isKinematic);
 		EngineHost.Run(2f);
-		Assert.False(_ship.lab.blastDoors.isOpen);
+		Assert.False(ship.lab.blastDoors.isOpen);
 		EngineHost.Run(1.1f);
-		Assert.True(_ship.lab.blastDoors.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Blast Doors Closed"));
+		Assert.True(ship.lab.blastDoors.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Blast Doors Closed"));
 	}
 
 	[Fact]
 	public void DeadZoneTakesMutatosAndObjectsOffTheFloorAndRemovesThem()
 	{
 		NewGame();
+		EngineHost.Run(1f);
 		Ride(FloorData.FloorID.Lab);
-		Mutato mutato = SpawnFree(MutatoData.Type.Elephant, new Vector3(0f, 0f, -1f));
+		Mutato mutato = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Elephant), new Vector3(0f, 0f, -1f), 0.5f);
 		MutatoData data = mutato.data;
-		Press(_ship.rightHand, _ship.lab.storeBuyButton);
+		Press(ship.rightHand, ship.lab.storeBuyButton);
 		EngineHost.Run(2f);
 		FloorObject ball = Object.FindObjectsOfType<FloorObject>().Single(o => o.data != null && o.data.objectID != null && o.GetComponent<Throwable>() != null);
 		FloorObjectData ballData = ball.data;
 		foreach (Component thing in new Component[] { mutato, ball })
 		{
 			thing.GetComponent<Rigidbody>().velocity = Vector3.zero;
-			_ship.deadZone.SendMessage("OnTriggerEnter", thing.GetComponent<Collider>());
+			ship.deadZone.SendMessage("OnTriggerEnter", thing.GetComponent<Collider>());
 		}
 		Assert.Null(Player.GetFloorDataContainingMutatoData(data));
 		Assert.Null(Player.GetFloorDataContainingFloorObject(ballData));
@@ -130,6 +105,7 @@ public class ShipPiecesTests : SceneTest
 	public void SpaceSwitchesGravityAndReleasesANestMutatoAfterFiveSeconds()
 	{
 		NewGame();
+		EngineHost.Run(1f);
 		Ride(FloorData.FloorID.Lab);
 		Mutato nest = Object.FindObjectsOfType<Mutato>().First(m => m.isPanelMutatoInNest);
 		Rigidbody body = nest.GetComponent<Rigidbody>();
@@ -148,7 +124,7 @@ public class ShipPiecesTests : SceneTest
 		EngineHost.Run(0.2f);
 		Assert.False(nest.isPanelMutato);
 
-		Press(_ship.rightHand, _ship.lab.storeBuyButton);
+		Press(ship.rightHand, ship.lab.storeBuyButton);
 		EngineHost.Run(2f);
 		FloorObject ball = Object.FindObjectsOfType<FloorObject>().Single(o => o.GetComponent<Throwable>() != null);
 		ball.SendMessage("OnEnterSpace");
@@ -161,33 +137,31 @@ public class ShipPiecesTests : SceneTest
 	[Fact]
 	public void PressedButtonPulsesThePressingHandsController()
 	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		Press(_ship.leftHand, _ship.lobby.nextSaveButton);
+		StartShip();
+		Press(ship.leftHand, ship.lobby.nextSaveButton);
 		EngineHost.Run(0.5f);
-		Assert.Equal(3, _ship.leftHand.controller.hapticPulses.Count);
-		Assert.Empty(_ship.rightHand.controller.hapticPulses);
+		Assert.Equal(3, ship.leftHand.controller.hapticPulses.Count);
+		Assert.Empty(ship.rightHand.controller.hapticPulses);
 	}
 
 	[Fact]
 	public void AsteroidsPastTheFieldLengthAreReplacedAndResetRefills()
 	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		Transform plane = _ship.asteroidGenerator.transform.Find("Generation Plane");
-		Asteroid[] asteroids = _ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
+		StartShip();
+		Transform plane = ship.asteroidGenerator.transform.Find("Generation Plane");
+		Asteroid[] asteroids = ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
 		Assert.Equal(20, asteroids.Length);
 		Assert.All(asteroids, a => Assert.True(Vector3.Distance(a.transform.position, plane.position) < 60f));
 		asteroids[0].transform.position = plane.position + new Vector3(-61f, 0f, 0f);
 		EngineHost.Step();
 		EngineHost.Step();
 		Assert.True(asteroids[0] == null);
-		Asteroid[] now = _ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
+		Asteroid[] now = ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
 		Assert.Equal(20, now.Length);
 		Assert.Equal(30.5f, now.Except(asteroids).Single().transform.localPosition.x, 3);
-		_ship.asteroidGenerator.Reset();
+		ship.asteroidGenerator.Reset();
 		EngineHost.Step();
-		Asteroid[] refilled = _ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
+		Asteroid[] refilled = ship.asteroidGenerator.GetComponentsInChildren<Asteroid>();
 		Assert.Equal(20, refilled.Length);
 		Assert.Empty(refilled.Intersect(now));
 	}
@@ -208,7 +182,7 @@ public class ShipPiecesTests : SceneTest
 		new GameObject("Floor Mesh").transform.SetParent(go.transform);
 		go.AddComponent<Camera>();
 		var camera = go.AddComponent<MixedRealityCamera>();
-		MixedRealityCamera shipCamera = _ship.mixedRealityCamera;
+		MixedRealityCamera shipCamera = ship.mixedRealityCamera;
 		foreach (string field in new[] { "_steamVRCameraHead", "_steamVRCameraEye", "_steamVRFallBackCamera" })
 		{
 			FieldInfo info = typeof(MixedRealityCamera).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
@@ -223,15 +197,14 @@ public class ShipPiecesTests : SceneTest
 	[Fact]
 	public void MixedRealityCameraKeysSettingsAndControllerGrab()
 	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		MixedRealityCamera shipCamera = _ship.mixedRealityCamera;
-		Camera headCamera = _ship.head.GetComponent<Camera>();
+		StartShip();
+		MixedRealityCamera shipCamera = ship.mixedRealityCamera;
+		Camera headCamera = ship.head.GetComponent<Camera>();
 		Key(KeyCode.F2);
 		Assert.True(shipCamera.isActive && shipCamera.GetComponent<Camera>().enabled);
 		Assert.Equal(new Rect(0f, 0f, 0.5f, 0.5f), headCamera.rect);
 		Key(KeyCode.F1);
-		Assert.False(_ship.mixedRealityFloorMesh.activeSelf);
+		Assert.False(ship.mixedRealityFloorMesh.activeSelf);
 		Key(KeyCode.F2);
 		Assert.False(shipCamera.GetComponent<Camera>().enabled);
 		Assert.Equal(new Rect(0f, 0f, 1f, 1f), headCamera.rect);
@@ -253,11 +226,11 @@ public class ShipPiecesTests : SceneTest
 		EngineHost.ReleaseKey(KeyCode.LeftShift);
 		Assert.True(spectator.transform.eulerAngles.y > 300f);
 
-		SteamVR_Controller.Device controller = _ship.rightHand.controller;
+		SteamVR_Controller.Device controller = ship.rightHand.controller;
 		controller.Press(EVRButtonId.k_EButton_Axis0);
 		EngineHost.Step();
 		Vector3 before = spectator.transform.position;
-		_ship.rightHand.transform.position += new Vector3(0f, 0f, 0.5f);
+		ship.rightHand.transform.position += new Vector3(0f, 0f, 0.5f);
 		EngineHost.Step();
 		controller.Release(EVRButtonId.k_EButton_Axis0);
 		EngineHost.Step();
@@ -279,42 +252,42 @@ public class ShipPiecesTests : SceneTest
 	[Fact]
 	public void ForcefieldFloorPanelAndNavObstacle()
 	{
-		_ship = Ship.Build();
-		EngineHost.Step();
-		AudioSource hum = _ship.forcefield.GetComponentInChildren<AudioSource>();
-		Collider hand = _ship.leftHand.GetComponent<Collider>();
-		_ship.forcefield.SendMessage("OnTriggerEnter", hand);
-		_ship.forcefield.SendMessage("OnTriggerStay", hand);
+		StartShip();
+		AudioSource hum = ship.forcefield.GetComponentInChildren<AudioSource>();
+		Collider hand = ship.leftHand.GetComponent<Collider>();
+		ship.forcefield.SendMessage("OnTriggerEnter", hand);
+		ship.forcefield.SendMessage("OnTriggerStay", hand);
 		EngineHost.Run(3f);
 		Assert.True(hum.isPlaying);
 		Assert.True(Vector3.Distance(hand.transform.position, hum.transform.position) < 1e-4f);
-		_ship.forcefield.SendMessage("OnTriggerExit", hand);
+		ship.forcefield.SendMessage("OnTriggerExit", hand);
 		Assert.False(hum.isPlaying);
 
-		Transform panel = _ship.lab.floorPanel.transform;
-		_ship.rightHand.Hover(panel.gameObject);
-		_ship.rightHand.PressTrigger();
+		Transform panel = ship.lab.floorPanel.transform;
+		ship.rightHand.Hover(panel.gameObject);
+		ship.rightHand.PressTrigger();
 		EngineHost.Step();
 		EngineHost.Step();
-		_ship.rightHand.transform.position = panel.position + new Vector3(1f, 0f, 0f);
+		ship.rightHand.transform.position = panel.position + new Vector3(1f, 0f, 0f);
 		EngineHost.Step();
 		Assert.True(Vector3.Angle(Vector3.right, panel.forward) < 1f);
-		_ship.rightHand.ReleaseTrigger();
+		ship.rightHand.ReleaseTrigger();
 		EngineHost.Step();
 		EngineHost.Step();
-		_ship.rightHand.transform.position = panel.position + new Vector3(0f, 0f, 1f);
+		ship.rightHand.transform.position = panel.position + new Vector3(0f, 0f, 1f);
 		EngineHost.Step();
 		Assert.True(Vector3.Angle(Vector3.right, panel.forward) < 1f);
 
-		_ship.head.localPosition = new Vector3(0.4f, 1.6f, -0.7f);
+		ship.head.localPosition = new Vector3(0.4f, 1.6f, -0.7f);
 		EngineHost.Step();
-		Assert.Equal(new Vector3(0.4f, 0.75f, -0.7f), _ship.player.transform.Find("NavObstacle").localPosition);
+		Assert.Equal(new Vector3(0.4f, 0.75f, -0.7f), ship.player.transform.Find("NavObstacle").localPosition);
 	}
 
 	[Fact]
 	public void DebugPiecesBuildAndShowMutatos()
 	{
 		NewGame();
+		EngineHost.Run(1f);
 		var circle = new GameObject("Circle").AddComponent<CircleRenderer>();
 		EngineHost.Step();
 		var line = circle.GetComponent<LineRenderer>();
@@ -328,7 +301,7 @@ public class ShipPiecesTests : SceneTest
 		{
 			field.SetValue(mutatoDisplay, MutatoData.Type.Hippo);
 		}
-		typeof(MutatoDisplay).GetField("_mutatoPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mutatoDisplay, _ship.mutatoPrefab);
+		typeof(MutatoDisplay).GetField("_mutatoPrefab", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mutatoDisplay, ship.mutatoPrefab);
 		typeof(MutatoDisplay).GetField("_regenerate", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(mutatoDisplay, true);
 		display.SetActive(true);
 		EngineHost.Run(0.5f);
@@ -339,22 +312,22 @@ public class ShipPiecesTests : SceneTest
 		var spawnerObject = new GameObject("Spawner");
 		spawnerObject.AddComponent<VRInteractable>();
 		int count = Object.FindObjectsOfType<Mutato>().Length;
-		Press(_ship.rightHand, spawnerObject.AddComponent<SpawnRandomMutato>());
+		Press(ship.rightHand, spawnerObject.AddComponent<SpawnRandomMutato>());
 		EngineHost.Run(0.5f);
 		Mutato random = Object.FindObjectsOfType<Mutato>().Single(m => m.data != null && m.data.body != MutatoData.Type.Hippo && m.transform.parent == null);
 		Assert.Equal(count + 1, Object.FindObjectsOfType<Mutato>().Length);
 		Assert.Contains(random.data.body, new[] { MutatoData.Type.Crab, MutatoData.Type.Elephant });
 
-		var test = (GameObject)Object.Instantiate(_ship.mutatoPrefab);
+		var test = (GameObject)Object.Instantiate(ship.mutatoPrefab);
 		test.AddComponent<TEST>();
 		EngineHost.Run(0.5f);
 		Assert.NotNull(test.GetComponent<Mutato>().data);
 
 		DrawDebugMutato debug = new GameObject("Debug").AddComponent<DrawDebugMutato>();
 		EngineHost.Step();
-		debug.mutatoPrefab = _ship.asteroidPrefabs[0];
+		debug.mutatoPrefab = ship.asteroidPrefabs[0];
 		EngineHost.Step();
-		debug.mutatoPrefab = _ship.mutatoPrefab;
+		debug.mutatoPrefab = ship.mutatoPrefab;
 		EngineHost.Step();
 		Assert.Equal(1, debug.transform.childCount);
 		Transform preview = debug.transform.GetChild(0);
