@@ -15,14 +15,8 @@ public class OrderAndStoreTests : SceneTest
 	/// </summary>
 	private void Drop(Mutato mutato, Component into, bool thrown = true)
 	{
-		VRHand hand = ship.rightHand;
-		hand.Hover(mutato.gameObject);
-		EngineHost.Step();
-		hand.PressTrigger();
-		EngineHost.Step();
-		hand.ReleaseTrigger();
-		EngineHost.Step();
-		hand.Hover(null);
+		Grab(ship.rightHand, mutato);
+		Release(ship.rightHand);
 		if (!thrown)
 		{
 			EngineHost.Run(0.3f);

@@ -1,6 +1,7 @@
 // Stand-in for Auto, the coroutine tween library (not available here): each tween is an IEnumerator run as
 // a coroutine that eases a Transform from its value at the start to the target, one step per frame, and
 // sets the target exactly when the duration has passed.
+using System;
 using System.Collections;
 using UnityEngine;
 
@@ -14,14 +15,7 @@ public static class Auto
     public static IEnumerator MoveTo(Transform transform, Vector3 target, float duration, EaseType ease)
     {
         Vector3 start = transform.localPosition;
-        float elapsed = 0f;
-        while (elapsed < duration)
-        {
-            yield return null;
-            elapsed += Time.deltaTime;
-            transform.localPosition = start + (target - start) * Ease(ease, elapsed / duration);
-        }
-        transform.localPosition = target;
+        return Tween(duration, ease, t => transform.localPosition = start + (target - start) * t, () => transform.localPosition = target);
     }
 
     /// <summary>
@@ -30,14 +24,7 @@ public static class Auto
     public static IEnumerator RotateTo(this Transform transform, Quaternion target, float duration, EaseType ease)
     {
         Quaternion start = transform.rotation;
-        float elapsed = 0f;
-        while (elapsed < duration)
-        {
-            yield return null;
-            elapsed += Time.deltaTime;
-            transform.rotation = Quaternion.SlerpUnclamped(start, target, Ease(ease, elapsed / duration));
-        }
-        transform.rotation = target;
+        return Tween(duration, ease, t => transform.rotation = Quaternion.SlerpUnclamped(start, target, t), () => transform.rotation = target);
     }
 
     /// <summary>
@@ -46,14 +33,22 @@ public static class Auto
     public static IEnumerator ScaleTo(this Transform transform, Vector3 target, float duration, EaseType ease = EaseType.Linear)
     {
         Vector3 start = transform.localScale;
+        return Tween(duration, ease, t => transform.localScale = start + (target - start) * t, () => transform.localScale = target);
+    }
+
+    /// <summary>
+    /// Applies the eased fraction once a frame, then the exact target when the duration has passed.
+    /// </summary>
+    private static IEnumerator Tween(float duration, EaseType ease, Action<float> apply, Action finish)
+    {
         float elapsed = 0f;
         while (elapsed < duration)
         {
             yield return null;
             elapsed += Time.deltaTime;
-            transform.localScale = start + (target - start) * Ease(ease, elapsed / duration);
+            apply(Ease(ease, elapsed / duration));
         }
-        transform.localScale = target;
+        finish();
     }
 
     private static float Ease(EaseType ease, float t)
