@@ -28,11 +28,15 @@ public class NavigationTable : FloorObject
 
         _tableTop.Setup();
         _gotoSystemButton.Setup( OnGotoSystemButtonPress );
+
+        PlayerData.OnSystemChanged += _tableTop.Setup;
     }
 
     public override void Cleanup()
     {
         base.Cleanup();
+
+        PlayerData.OnSystemChanged -= _tableTop.Setup;
 
         _tableTop.Cleanup();
         _gotoSystemButton.Cleanup();

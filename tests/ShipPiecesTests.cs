@@ -36,6 +36,13 @@ public class ShipPiecesTests : SceneTest
 		Press(ship.rightHand, nav.gotoSystemButton);
 		Assert.Equal(2, Player.systemDatas.Count);
 		Assert.Equal(1, Player.currentSystemIndex);
+		Assert.True(nav.navigationButtons[2].gameObject.activeSelf);
+		planets = Player.currentSystemData.planetDatas;
+		Assert.Equal(planets.Count, nav.rings.Sum(r => r.Find("Planet").childCount));
+		foreach (PlanetData planet in planets)
+		{
+			Assert.Equal(planet.planetColor, nav.rings[planet.ringIndex].Find("Planet").GetChild(0).GetComponentInChildren<Renderer>().material.color);
+		}
 		Press(ship.rightHand, nav.gotoSystemButton);
 		Press(ship.rightHand, nav.navigationButtons[0]);
 		Press(ship.rightHand, nav.gotoSystemButton);
