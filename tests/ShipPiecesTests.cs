@@ -181,50 +181,30 @@ public class ShipPiecesTests : SceneTest
 		EngineHost.Step();
 	}
 
-	MixedRealityCamera Spectator()
-	{
-		var go = new GameObject("Spectator");
-		go.SetActive(false);
-		go.transform.position = new Vector3(2f, 1.5f, -2f);
-		new GameObject("Floor Mesh").transform.SetParent(go.transform);
-		go.AddComponent<Camera>();
-		var camera = go.AddComponent<MixedRealityCamera>();
-		MixedRealityCamera shipCamera = ship.mixedRealityCamera;
-		foreach (string field in new[] { "_steamVRCameraHead", "_steamVRCameraEye", "_steamVRFallBackCamera" })
-		{
-			FieldInfo info = typeof(MixedRealityCamera).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-			info.SetValue(camera, info.GetValue(shipCamera));
-		}
-		typeof(MixedRealityCamera).GetField("_floorMesh", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(camera, go.transform.GetChild(0).gameObject);
-		camera.isActive = true;
-		go.SetActive(true);
-		return camera;
-	}
-
 	[Fact]
 	public void MixedRealityCameraKeysSettingsAndControllerGrab()
 	{
 		StartShip();
-		MixedRealityCamera shipCamera = ship.mixedRealityCamera;
-		Camera headCamera = ship.head.GetComponent<Camera>();
-		Key(KeyCode.F2);
-		Assert.True(shipCamera.isActive && shipCamera.GetComponent<Camera>().enabled);
-		Assert.Equal(new Rect(0f, 0f, 0.5f, 0.5f), headCamera.rect);
-		Key(KeyCode.F1);
-		Assert.False(ship.mixedRealityFloorMesh.activeSelf);
-		Key(KeyCode.F2);
-		Assert.False(shipCamera.GetComponent<Camera>().enabled);
-		Assert.Equal(new Rect(0f, 0f, 1f, 1f), headCamera.rect);
-		shipCamera.gameObject.SetActive(false);
-
-		MixedRealityCamera spectator = Spectator();
+		MixedRealityCamera spectator = ship.mixedRealityCamera;
 		Camera camera = spectator.GetComponent<Camera>();
+		Camera headCamera = ship.head.GetComponent<Camera>();
+		Assert.True(spectator.isActive && camera.enabled);
+		Assert.Equal(new Rect(0f, 0f, 0.5f, 0.5f), headCamera.rect);
+		Key(KeyCode.F2);
+		Assert.False(camera.enabled);
+		Assert.Equal(new Rect(0f, 0f, 1f, 1f), headCamera.rect);
+		Key(KeyCode.F1);
+		Assert.True(ship.mixedRealityFloorMesh.activeSelf);
+		Key(KeyCode.F2);
+		Assert.True(camera.enabled);
+
 		float fov = camera.fieldOfView;
 		Key(KeyCode.KeypadPlus);
 		Key(KeyCode.Plus);
 		Key(KeyCode.Minus);
 		Assert.Equal(fov + 1f, camera.fieldOfView);
 		Key(KeyCode.F1);
+		Assert.False(ship.mixedRealityFloorMesh.activeSelf);
 		Vector3 start = spectator.transform.position;
 		Key(KeyCode.LeftArrow, 0.5f);
 		Assert.True(spectator.transform.position.x - start.x > 0.1f);
@@ -247,13 +227,13 @@ public class ShipPiecesTests : SceneTest
 		Assert.True(File.Exists(Path.Combine(persistentPath, "MixedRealitySettings.json")));
 		Vector3 saved = spectator.transform.position;
 		Quaternion savedRotation = spectator.transform.rotation;
-		Object.Destroy(spectator.gameObject);
-		EngineHost.Step();
-		MixedRealityCamera reread = Spectator();
+		EngineHost.NewScene();
+		StartShip();
+		MixedRealityCamera reread = ship.mixedRealityCamera;
 		Assert.True(Vector3.Distance(saved, reread.transform.position) < 1e-3f);
 		Assert.True(Quaternion.Angle(savedRotation, reread.transform.rotation) < 0.1f);
 		Assert.Equal(fov + 1f, reread.GetComponent<Camera>().fieldOfView);
-		Assert.False(reread.transform.GetChild(0).gameObject.activeSelf);
+		Assert.False(ship.mixedRealityFloorMesh.activeSelf);
 	}
 
 	[Fact]
