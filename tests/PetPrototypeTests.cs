@@ -35,20 +35,23 @@ public class PetPrototypeTests : SceneTest
 	}
 
 	[Fact]
+	public void WanderingPetWithNoWalkableFloorInReachStays()
+	{
+		PetPrototype s = PetPrototype.Build();
+		// Pet 1 wanders on a floor away from the origin, around which its wander points lie.
+		Vector3 start = s.pets[0].transform.position = new Vector3(5f, 0f, 5f);
+		NavMesh.walkableArea = new Bounds(start, new Vector3(2f, 0f, 2f));
+		EngineHost.Run(1f);
+		Assert.IsType<RandomMotion>(Current(s.pets[0]));
+		Assert.False(s.pets[0].agent.hasPath);
+		Assert.Equal(start, s.pets[0].transform.position);
+	}
+
+	[Fact]
 	public void HeldToyIsFollowedAttackedAndClungToUntilTimeout()
 	{
 		PetPrototype s = PetPrototype.Build();
-		EngineHost.Step();
-		Grab(s.hands[1], s.featherStick.gameObject);
-		// Seed 1: the 25% tracking roll takes pets 2 and 3.
-		PetController pet = s.pets[1];
-		Assert.Same(s.featherStick, pet.trackedToy);
-		Assert.IsType<FollowObject>(Current(pet));
-		for (int i = 0; i < 600 && !(Current(pet) is AttackNearestObject); i++)
-		{
-			EngineHost.Step();
-		}
-		Assert.IsType<AttackNearestObject>(Current(pet));
+		PetController pet = AttackHeldStick(s);
 		Assert.True(Vector3.Distance(pet.transform.position, s.featherStick.attackTarget.position) <= AttackNearestObject.MAX_TOY_DISTANCE);
 		pet.SendMessage("OnCollisionEnter", new Collision(s.feather.GetComponent<Collider>(), Vector3.forward));
 		Assert.Same(pet, s.featherStick.attachedPet);
@@ -66,6 +69,38 @@ public class PetPrototypeTests : SceneTest
 		EngineHost.Run(0.6f);
 		Assert.True(Vector3.Angle(pet.transform.up, Vector3.up) < 1f);
 		Assert.Equal(picks + 1, Picks(pet));
+	}
+
+	[Fact]
+	public void AttackingPetPicksAnewOnceSlowOnTheGround()
+	{
+		PetPrototype s = PetPrototype.Build();
+		PetController pet = AttackHeldStick(s);
+		int picks = Picks(pet);
+		// The launch carries it into the air; it lands and has slowed down.
+		pet.transform.position += Vector3.up;
+		EngineHost.Run(0.5f);
+		Assert.Equal(picks, Picks(pet));
+		pet.transform.position -= Vector3.up;
+		pet.rigidBody.velocity = Vector3.zero;
+		EngineHost.Run(0.1f);
+		Assert.Equal(picks + 1, Picks(pet));
+	}
+
+	private PetController AttackHeldStick(PetPrototype s)
+	{
+		EngineHost.Step();
+		Grab(s.hands[1], s.featherStick.gameObject);
+		// Seed 1: the 25% tracking roll takes pets 2 and 3.
+		PetController pet = s.pets[1];
+		Assert.Same(s.featherStick, pet.trackedToy);
+		Assert.IsType<FollowObject>(Current(pet));
+		for (int i = 0; i < 600 && !(Current(pet) is AttackNearestObject); i++)
+		{
+			EngineHost.Step();
+		}
+		Assert.IsType<AttackNearestObject>(Current(pet));
+		return pet;
 	}
 
 	[Fact]
@@ -150,6 +185,25 @@ public class PetPrototypeTests : SceneTest
 		Assert.Null(s.pets[2].trackedToy);
 		Assert.Equal(otherPicks + 1, Picks(s.pets[2]));
 		Assert.Contains(Current(s.pets[2]).GetType(), _randomTypes);
+	}
+
+	[Fact]
+	public void ClingingPetDoesNotFollowAnotherToyPickedUp()
+	{
+		PetPrototype s = PetPrototype.Build();
+		EngineHost.Step();
+		Grab(s.hands[1], s.featherStick.gameObject);
+		PetController pet = s.pets[1];
+		pet.SendMessage("OnCollisionEnter", new Collision(s.feather.GetComponent<Collider>(), Vector3.forward));
+		for (int i = 0; i < 4; i++)
+		{
+			Grab(s.hands[0], s.laserPointer.gameObject);
+			Release(s.hands[0]);
+		}
+		Assert.Same(pet, s.featherStick.attachedPet);
+		Assert.Same(s.featherStick, pet.trackedToy);
+		Assert.Null(Current(pet));
+		Assert.False(pet.agent.enabled);
 	}
 
 	[Fact]

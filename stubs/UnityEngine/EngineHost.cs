@@ -23,8 +23,8 @@ namespace UnityEngine
         private static double _time;
 
         /// <summary>
-        /// Destroys every scene object and prefab, resets the clock, the keys and the Resources registry, and
-        /// clears the game's static fields that hold a delegate or a UnityEngine.Object.
+        /// Destroys every scene object and prefab, resets the clock, the keys, the Resources registry and the NavMesh's
+        /// walkable area, and clears the game's static fields that hold a delegate or a UnityEngine.Object.
         /// </summary>
         public static void NewScene()
         {
@@ -51,6 +51,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             Input.Reset();
             Resources._assets.Clear();
+            NavMesh.walkableArea = null;
             ClearStatics();
         }
 

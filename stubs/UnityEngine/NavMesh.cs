@@ -1,6 +1,7 @@
 // Stand-in for Unity's navigation (the Unity engine cannot be had here): NavMeshAgent, NavMesh and NavMeshHit.
 // Plain: the walkable surface is a flat floor at the agent's own height, so an enabled agent walks straight toward
-// its destination across it at its speed, and NavMesh.SamplePosition answers the point itself.
+// its destination across it at its speed, and NavMesh.SamplePosition answers the point itself (or, when the host
+// bounds the walkable area, its nearest point there, and fails beyond maxDistance).
 namespace UnityEngine
 {
     public struct NavMeshHit
@@ -12,9 +13,24 @@ namespace UnityEngine
     {
         public const int AllAreas = -1;
 
+        /// <summary>The walkable area as the host bakes it; unbounded when null, as a fresh scene sets it.</summary>
+        public static Bounds? walkableArea;
+
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition };
+            hit = new NavMeshHit();
+            Vector3 nearest = sourcePosition;
+            if (walkableArea.HasValue)
+            {
+                Vector3 lo = walkableArea.Value.min;
+                Vector3 hi = walkableArea.Value.max;
+                nearest = new Vector3(Mathf.Clamp(nearest.x, lo.x, hi.x), Mathf.Clamp(nearest.y, lo.y, hi.y), Mathf.Clamp(nearest.z, lo.z, hi.z));
+                if (Vector3.Distance(nearest, sourcePosition) > maxDistance)
+                {
+                    return false;
+                }
+            }
+            hit.position = nearest;
             return true;
         }
     }

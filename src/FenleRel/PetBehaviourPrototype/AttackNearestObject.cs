@@ -71,9 +71,8 @@ namespace FenleRel.PetBehaviourPrototype
 							{
 								Vector3 targetDirection = toy.transform.position - _controller.transform.position;
 								RaycastHit hitInfo;
-								// Visible only if the first thing hit within range is some toy,
-								// not necessarily this one.
-								if (Physics.Raycast(_controller.transform.position, targetDirection, out hitInfo, MAX_TOY_DISTANCE) && hitInfo.collider.gameObject.GetComponent<ToyBase>() != null)
+								// Visible only if the first thing hit within range is this toy.
+								if (Physics.Raycast(_controller.transform.position, targetDirection, out hitInfo, MAX_TOY_DISTANCE) && hitInfo.collider.gameObject.GetComponent<ToyBase>() == toy)
 								{
 									smallestDistance = distance;
 									nearestToy = toy;
@@ -109,9 +108,8 @@ namespace FenleRel.PetBehaviourPrototype
 				bool settled = false;
 				while (!settled)
 				{
-					// Settled is only tested while still moving faster than 0.5; once slower, the
-					// loop never ends unless stopped from outside.
-					if (_controller.rigidBody.velocity.magnitude > SETTLED_VELOCITY)
+					// Settled once slower than 0.5 and on the ground.
+					if (_controller.rigidBody.velocity.magnitude < SETTLED_VELOCITY)
 					{
 						RaycastHit hitInfo;
 						if (Physics.Raycast(_controller.transform.position, Vector3.down, out hitInfo, 10))

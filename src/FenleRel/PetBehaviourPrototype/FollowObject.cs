@@ -62,9 +62,11 @@ namespace FenleRel.PetBehaviourPrototype
 				Vector3 targetPosition = _controller.trackedToy.attackTarget.position;
 				NavMeshHit navHit;
 				// Sampling within 2 units on area mask 1 keeps the destination on the navmesh; a
-				// failed sample leaves navHit at its default.
-				NavMesh.SamplePosition(targetPosition, out navHit, 2.0f, 1);
-				_controller.agent.SetDestination(navHit.position);
+				// failed sample keeps the last destination.
+				if (NavMesh.SamplePosition(targetPosition, out navHit, 2.0f, 1))
+				{
+					_controller.agent.SetDestination(navHit.position);
+				}
 
 				_attackToyTime -= Time.deltaTime;
 				if (_attackToyTime <= 0)

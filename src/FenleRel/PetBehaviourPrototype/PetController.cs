@@ -63,7 +63,11 @@ namespace FenleRel.PetBehaviourPrototype
         #region Tracking Toys
         private void HandleToyPickedUp (ToyBase toy)
         {
-            CheckForFollowBehaviour(toy);
+            // A pet that is held, clings to a toy or waits to land does not start following.
+            if (!_isAttachedToHand && !_isAttachedToObject && !_pickNewBehaviourWhenSettled)
+            {
+                CheckForFollowBehaviour(toy);
+            }
         }
 
         /// <summary>
@@ -121,8 +125,8 @@ namespace FenleRel.PetBehaviourPrototype
                     // never tracked.
                     if (Physics.Raycast(transform.position, direction, out hit, 1.5f))
                     {
-                        // Any ToyBase hit counts, not only the one passed in.
-                        if (hit.collider.gameObject.GetComponent<ToyBase>() != null)
+                        // Only the toy passed in counts.
+                        if (hit.collider.gameObject.GetComponent<ToyBase>() == toy)
                         {
                             _trackedToy = toy;
                             PickNewBehaviour(typeof(FollowObject));

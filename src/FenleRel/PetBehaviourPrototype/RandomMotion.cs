@@ -42,10 +42,11 @@ namespace FenleRel.PetBehaviourPrototype
 			// 1.5 units of the origin.
 			Vector3 targetDirection = Random.insideUnitSphere * wanderSize;
 			NavMeshHit navHit;
-			NavMesh.SamplePosition(targetDirection, out navHit, wanderSize, 1);
-
-			_controller.PlayMovementSound();
-			_controller.agent.SetDestination(navHit.position);
+			if (NavMesh.SamplePosition(targetDirection, out navHit, wanderSize, 1))
+			{
+				_controller.PlayMovementSound();
+				_controller.agent.SetDestination(navHit.position);
+			}
 		}
 	}
 }

@@ -69,8 +69,8 @@ namespace FenleRel.PetBehaviourPrototype
 
             yield return new WaitForSeconds(10f);
 
-            // Uses the same BackIn ease as the shrink on the way back to the original scale.
-            yield return StartCoroutine(Auto.ScaleTo(transform, _initialScale, 0.25f, EaseType.BackIn));
+            // Grows back with QuadOut, which does not dip below zero scale as BackIn would.
+            yield return StartCoroutine(Auto.ScaleTo(transform, _initialScale, 0.25f, EaseType.QuadOut));
             GetComponent<Collider>().enabled = true;
         }
     }
