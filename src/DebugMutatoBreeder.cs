@@ -26,7 +26,7 @@ public class DebugMutatoBreeder : MonoBehaviour
         this._mutato2 = mutato;
       }
 
-      if (_mutato1 != null && _mutato2 != null) {
+      if (_mutato1 != null && _mutato2 != null && _mutato1 != _mutato2) {
         Debug.Log("Breeding");
         StartCoroutine(GameController.Instance.BreedMutatos(_mutato1, _mutato2));
       }

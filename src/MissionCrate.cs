@@ -33,6 +33,9 @@ public class MissionCrate : MonoBehaviour, IMutatoController
 	
 	public void Cleanup()
 	{
+		StopAllCoroutines();
+		GetComponent<Collider>().enabled = true;
+		
 		_missionData = null;
 		_currentMutato = null;
 		_onMutatoAddedCallback = null;

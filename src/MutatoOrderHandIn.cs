@@ -62,13 +62,18 @@ public class MutatoOrderHandIn : FloorObject, IMutatoController
 
         orderScreen.Cleanup();
 
+        StopAllCoroutines();
+
         _currentMutato = null;
         _currentOrderData = null;
+
+        GetComponent<Collider>().enabled = true;
     }
 
     /// <summary>
     /// Called when something else takes control of the mutato. Stopping the coroutines keeps the
-    /// suck or eject sequence from moving a mutato this machine no longer holds.
+    /// suck or eject sequence from moving a mutato this machine no longer holds; the trigger they
+    /// would have turned back on is turned on here.
     /// </summary>
     public void ReleaseMutato( Mutato mutato )
     {
@@ -77,6 +82,8 @@ public class MutatoOrderHandIn : FloorObject, IMutatoController
             StopAllCoroutines();
 
             _currentMutato = null;
+
+            GetComponent<Collider>().enabled = true;
         }
     }
 
@@ -107,8 +114,8 @@ public class MutatoOrderHandIn : FloorObject, IMutatoController
             _currentMutato = mutato;
 
             StartCoroutine( HandleMutatoAdded() );
-            // The machine's trigger stays off for the whole sequence; only SuckUpMutato and
-            // EjectMutato turn it back on.
+            // The machine's trigger stays off for the whole sequence; SuckUpMutato, EjectMutato,
+            // ReleaseMutato and Cleanup turn it back on.
             GetComponent<Collider>().enabled = false;
         }
     }
@@ -155,7 +162,7 @@ public class MutatoOrderHandIn : FloorObject, IMutatoController
         int i;
         for ( i = 0; i < wayPoints.Length; i++ )
         {
-            yield return StartCoroutine( Auto.MoveTo( _currentMutato.transform, wayPoints[i].position, wayPointTimes[0], EaseType.Linear ) );
+            yield return StartCoroutine( Auto.MoveTo( _currentMutato.transform, wayPoints[i].position, wayPointTimes[i], EaseType.Linear ) );
         }
 
         _currentMutato.Remove( true );

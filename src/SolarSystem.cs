@@ -69,8 +69,9 @@ public class SolarSystem : MonoBehaviour
     for (int i = 0; i < rings.Length; i++) {
       // Rotate the rings that have planets in them.
       if (rings[i].gameObject.activeInHierarchy) {
-        // The rate is per frame, not scaled by time, so orbits run faster at higher frame rates.
-        rings[i].Rotate(0.0f, 0.0125f * _orbitSpeeds[i], 0.0f, Space.Self);
+        // Degrees a second per unit of orbit speed (0.0125 a frame at 60 frames a second), so
+        // orbits keep their speed at any frame rate.
+        rings[i].Rotate(0.0f, 0.75f * _orbitSpeeds[i] * Time.deltaTime, 0.0f, Space.Self);
       }
     }
   }

@@ -63,22 +63,25 @@ public class Store : FloorObject, IMutatoController
 
         _storeScreen.Cleanup();
 
+        StopAllCoroutines();
         _currentObject = null;
+        GetComponent<Collider>().enabled = true;
     }
 
     /// <summary>
     /// Called when a mutato leaves the store's control. The coroutines are stopped only if it is
-    /// the one being ejected right now. _currentObject is dereferenced without a null check, so
-    /// this assumes an object is in progress.
+    /// the one being ejected right now; with no object in progress nothing happens.
     /// </summary>
     public void ReleaseMutato(Mutato mutato)
     {
-        if (_currentObject.GetComponent<Mutato>() == mutato)
+        if (_currentObject != null && _currentObject.GetComponent<Mutato>() == mutato)
         {
-            // This stops every coroutine on the store, including a running tube animation, so a
-            // screen or collider that was disabled stays that way here.
+            // This stops every coroutine on the store, including a running tube animation, so the
+            // screen and trigger collider are enabled again here.
             StopAllCoroutines();
             _currentObject = null;
+            _storeScreen.Enable();
+            GetComponent<Collider>().enabled = true;
         }
     }
 

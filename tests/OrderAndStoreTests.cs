@@ -11,7 +11,7 @@ public class OrderAndStoreTests : SceneTest
 
 	/// <summary>
 	/// Grabs the mutato with the right hand and lets go; when thrown, the machine's trigger is touched at once,
-	/// otherwise after the mutato has come to rest inside it.
+	/// otherwise after the mutato has come to rest inside it. As in physics, a disabled trigger is not touched.
 	/// </summary>
 	private void Drop(Mutato mutato, Component into, bool thrown = true)
 	{
@@ -21,7 +21,10 @@ public class OrderAndStoreTests : SceneTest
 		{
 			EngineHost.Run(0.3f);
 		}
-		into.gameObject.SendMessage("OnTriggerEnter", mutato.GetComponent<Collider>());
+		if (into.GetComponent<Collider>().enabled)
+		{
+			into.gameObject.SendMessage("OnTriggerEnter", mutato.GetComponent<Collider>());
+		}
 	}
 
 	/// <summary>
@@ -95,6 +98,35 @@ public class OrderAndStoreTests : SceneTest
 		Assert.NotSame(order, orders[1]);
 		Assert.Equal(MutatoOrderScreen.GetRequirementsText(orders[1]), handIn.requirementsText.text);
 		Assert.Equal(orders[1].GetCurrencyValue().ToString(), handIn.rewardText.text);
+	}
+
+	[Fact]
+	public void OrderHandInTakesALaterMutatoAfterOneIsGrabbedBackOrLeftBehind()
+	{
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Ship.OrderHandInHandles handIn = ship.lab.orderHandIns[1];
+		Mutato wrong = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Bat), Vector3.right);
+		Drop(wrong, handIn.handIn);
+		EngineHost.Run(0.5f);
+		Grab(ship.rightHand, wrong);
+		Release(ship.rightHand);
+		EngineHost.Run(1f);
+		Assert.True(handIn.handIn.GetComponent<Collider>().enabled);
+
+		// Left behind while the machine still holds it: the elevator leaves the floor mid-sequence.
+		Drop(wrong, handIn.handIn);
+		EngineHost.Run(0.1f);
+		Ride(FloorData.FloorID.Lobby);
+		Ride(FloorData.FloorID.Lab);
+
+		MissionData order = Player.currentSystemData.orders[1];
+		int currency = Player.currency;
+		Mutato right = SpawnMutato(Matching(order), Vector3.right);
+		Drop(right, handIn.handIn);
+		EngineHost.Run(3f);
+		Assert.True(right == null);
+		Assert.Equal(currency + order.GetCurrencyValue(), Player.currency);
 	}
 
 	[Fact]
@@ -256,6 +288,34 @@ public class OrderAndStoreTests : SceneTest
 		Assert.False(lab.store.GetComponent<Collider>().enabled);
 		EngineHost.Run(1f);
 		Assert.True(lab.store.GetComponent<Collider>().enabled);
+	}
+
+	[Fact]
+	public void StoreComesBackWhenAMutatoIsReleasedOrLeftBehind()
+	{
+		NewGame();
+		Ride(FloorData.FloorID.Lab);
+		Ship.LabHandles lab = ship.lab;
+		Mutato first = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), Vector3.right);
+		// The floor tells its machines to let go of a mutato taken by a hand, whether they hold it or not.
+		lab.store.ReleaseMutato(first);
+		Drop(first, lab.store);
+		EngineHost.Run(0.5f);
+		lab.store.ReleaseMutato(first);
+		Assert.True(lab.store.GetComponent<Collider>().enabled);
+		Press(ship.rightHand, lab.storeBuyButton);
+		Assert.Equal(450, Player.currency);
+		EngineHost.Run(2.5f);
+
+		Mutato second = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), Vector3.left);
+		Drop(second, lab.store);
+		EngineHost.Run(0.1f);
+		Ride(FloorData.FloorID.Lobby);
+		Ride(FloorData.FloorID.Lab);
+		Mutato third = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Elephant), Vector3.right);
+		Drop(third, lab.store);
+		EngineHost.Run(0.5f);
+		Assert.Equal(lab.store.transform.position, third.transform.position);
 	}
 
 	[Fact]
