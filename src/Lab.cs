@@ -142,6 +142,8 @@ public class Lab : Floor
         _orderHandIn1.ReleaseMutato(mutato);
         _orderHandIn2.ReleaseMutato(mutato);
         _orderHandIn3.ReleaseMutato(mutato);
+
+        _store.ReleaseMutato(mutato);
     }
 
     /// <summary>

@@ -297,11 +297,12 @@ public class OrderAndStoreTests : SceneTest
 		Ride(FloorData.FloorID.Lab);
 		Ship.LabHandles lab = ship.lab;
 		Mutato first = SpawnMutato(MutatoData.GetParentMutatoData(MutatoData.Type.Panda), Vector3.right);
-		// The floor tells its machines to let go of a mutato taken by a hand, whether they hold it or not.
-		lab.store.ReleaseMutato(first);
+		// The floor tells its machines to let go of a mutato it evacuates, whether they hold it or not.
+		Press(ship.rightHand, lab.evacButton);
 		Drop(first, lab.store);
 		EngineHost.Run(0.5f);
-		lab.store.ReleaseMutato(first);
+		Press(ship.rightHand, lab.evacButton);
+		EngineHost.Run(0.5f);
 		Assert.True(lab.store.GetComponent<Collider>().enabled);
 		Press(ship.rightHand, lab.storeBuyButton);
 		Assert.Equal(450, Player.currency);
