@@ -93,7 +93,7 @@ public class BehaviourManager
         }
     }
 
-    public void OverrideBehaviour<T>() where T : MovementBehaviourBase
+    public void OverrideBehaviour<T>() where T : BehaviourBase
     {
         // The previous behaviour is overwritten without Stop or Destroy.
         _currentBehaviour = (BehaviourBase)Activator.CreateInstance(typeof(T), new object[] { _mutato });

@@ -32,7 +32,7 @@ public class CircleRenderer : MonoBehaviour {
 		float angle = 0;
 
 		for(int i = 0; i < size; i++) {
-			angle += 2 * (float)Math.PI * detail;
+			angle += detail;
 
 			float x = radius * Mathf.Cos (angle);
 			float y = radius * Mathf.Sin (angle);

@@ -22,13 +22,20 @@ public class DrawDebugMutato : MonoBehaviour
   {
     if (_oldType != mutatoPrefab) {
       if (_mutatoMesh != null) {
-        // Destroy is deferred in edit mode; outside play mode Unity expects DestroyImmediate.
-        Destroy(_mutatoMesh);
+        // Destroy is not allowed outside play mode, where Unity expects DestroyImmediate.
+        if (Application.isPlaying) {
+          Destroy(_mutatoMesh);
+        } else {
+          DestroyImmediate(_mutatoMesh);
+        }
       }
-      // Rotated 180 degrees about Y so the preview faces the other way.
-      _mutatoMesh = Instantiate(mutatoPrefab, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 180.0f, 0.0f))) as GameObject;
-      _mutatoMesh.name = "Debug Mutato";
-      _mutatoMesh.transform.parent = this.transform;
+      // A cleared prefab field leaves no preview.
+      if (mutatoPrefab != null) {
+        // Rotated 180 degrees about Y so the preview faces the other way.
+        _mutatoMesh = Instantiate(mutatoPrefab, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 180.0f, 0.0f))) as GameObject;
+        _mutatoMesh.name = "Debug Mutato";
+        _mutatoMesh.transform.parent = this.transform;
+      }
 
       _oldType = mutatoPrefab;
     }

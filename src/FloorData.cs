@@ -167,16 +167,15 @@ public class FloorData : ISerializable
 	{
 		List<FloorObjectData> objects = new List<FloorObjectData>();
 
-		// One pass checks both lists, so an object matching both the include list and the
-		// exclusion test is added twice.
+		// One pass checks both lists; an object matching the include list is added once, even
+		// when it also passes the exclusion test.
 		foreach(FloorObjectData data in floorObjectDatas)
 		{
 			if(includeTypes != null && includeTypes.Contains(data.type))
 			{
 				objects.Add(data);
 			}
-
-			if(excludeTypes != null && !excludeTypes.Contains(data.type))
+			else if(excludeTypes != null && !excludeTypes.Contains(data.type))
 			{
 				objects.Add(data);
 			}

@@ -31,13 +31,13 @@ public class FloorPanel : MonoBehaviour
 
         if (_isPressed)
         {
-            // The hand position flattened onto the panel's height and its direction are computed
-            // but not used; LookAt below aims at the raw hand position.
+            // LookAt aims at the hand position flattened onto the panel's height, so the panel
+            // swivels flat; the direction is computed but not used.
             Vector3 handProjectedPosition = new Vector3(hand.transform.position.x, transform.position.y, hand.transform.position.z);
 
             Vector3 direction = (handProjectedPosition - transform.position).normalized;
 
-            transform.LookAt(hand.transform);
+            transform.LookAt(handProjectedPosition);
         }
     }
 }

@@ -42,6 +42,7 @@ public class Lobby : Floor
         base.Cleanup();
 
         _elevatorScreen.Cleanup();
+        SaveManager.OnGameLoaded -= HandleGameLoaded;
     }
 
     public override void ReleaseControlOfMutato( Mutato mutato )

@@ -87,6 +87,9 @@ public class MovementBehaviourBase : BehaviourBase
         {
             _mutato.StopCoroutine(_uprightingCoroutine);
             _uprightingCoroutine = null;
+
+            _mutato.GetComponent<Throwable>().Enable();
+            _isUprighting = false;
         }
     }
 

@@ -85,6 +85,7 @@ public class MutatoPanel : FloorObject
         _screen1.OnMutatoScreenChanged -= HandleScreen1Changed;
         _screen2.OnMutatoScreenChanged -= HandleScreen2Changed;
         _screen3.OnMutatoScreenChanged -= HandleScreen3Changed;
+        PlayerData.OnMutatoUnlocked -= HandleMutatoUnlocked;
 
         _screen1.Cleanup();
         _screen2.Cleanup();

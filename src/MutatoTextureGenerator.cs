@@ -228,6 +228,8 @@ public class MutatoTextureGenerator : MonoBehaviour {
 		texture.Apply();
 
 		RenderTexture.active = null;
+		_camera.targetTexture = null;
+		Destroy(renderTexture);
 
 		// Waits one frame before saving and resetting, spreading the work across frames.
 		yield return null;

@@ -69,6 +69,20 @@ public class MutatoTests : SceneTest
 	}
 
 	[Fact]
+	public void ThirdUnlockWhileTheLabIsLeftWaitsForTheLabsNextSetup()
+	{
+		NewGame();
+		Ride(FloorData.FloorID.Lab, 2f);
+		Ride(FloorData.FloorID.Lobby);
+		GameController.Instance.playerData.UnlockMutato(MutatoData.Type.Bat);
+		EngineHost.Run(0.2f);
+		Assert.Equal("Locked", ship.lab.selectScreens[2].nameText.text);
+		Ride(FloorData.FloorID.Lab, 2f);
+		Assert.Equal("Bat", ship.lab.selectScreens[2].nameText.text);
+		Assert.Equal(MutatoData.Type.Bat, Nest(0).data.body);
+	}
+
+	[Fact]
 	public void FullFloorPlaysTooManySoundAndKeepsNestMutato()
 	{
 		NewGame();
@@ -157,6 +171,9 @@ public class MutatoTests : SceneTest
 		Land(panda, landing);
 		Assert.True(panda.behaviourManager.isPlaying);
 		Assert.False(panda.GetComponent<NavMeshAgent>().enabled);
+		// Stopped while uprighting and played again: it uprights again.
+		panda.behaviourManager.StopBehaviours();
+		panda.behaviourManager.PlayBehaviours();
 		EngineHost.Run(0.6f);
 		Assert.Equal(Vector3.up, panda.transform.up);
 		Assert.Equal(Ship.LAB_HEIGHT, panda.transform.position.y, 3);
@@ -261,6 +278,8 @@ public class MutatoTests : SceneTest
 		var png = new Texture2D(1, 1);
 		Assert.True(png.LoadImage(File.ReadAllBytes(pandaFile)));
 		Assert.Equal(64, png.width);
+		// The render texture is released after reading it back.
+		Assert.True(ship.textureGenerator.transform.Find("Camera").GetComponent<Camera>().targetTexture == null);
 
 		// Next time the texture comes from the file, not from a render.
 		var marked = new Texture2D(4, 4);

@@ -183,6 +183,7 @@ public class SaveAndElevatorTests : SceneTest
 		MutatoData saved = Cross(MutatoData.Type.Panda, MutatoData.Type.Elephant, Vector3.zero);
 		data.GetFloorData(FloorData.FloorID.Lab).AddMutato(saved);
 		data.GetFloorData(FloorData.FloorID.Lab).AddFloorObject(Ball(ship, new Vector3(1f, 10f, 0f)));
+		Assert.Single(data.GetFloorData(FloorData.FloorID.Lab).GetFloorObjectDatas(new List<ObjectType> { ObjectType.Decoration }, new List<ObjectType> { ObjectType.ShipFixture }));
 		float elevatorY = ship.elevator.transform.position.y;
 		EngineHost.Run(4f);
 		Assert.Contains("Still Waiting", log.ToString());

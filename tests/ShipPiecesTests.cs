@@ -280,6 +280,8 @@ public class ShipPiecesTests : SceneTest
 		var line = circle.GetComponent<LineRenderer>();
 		Assert.Equal(629, line.positionCount);
 		Assert.Equal(1f, line.GetPosition(300).magnitude, 4);
+		// One circle: half way along, the outline is on the far side.
+		Assert.True(line.GetPosition(313).x < -0.99f);
 
 		var display = new GameObject("Display");
 		display.SetActive(false);
@@ -317,6 +319,14 @@ public class ShipPiecesTests : SceneTest
 		debug.mutatoPrefab = ship.mutatoPrefab;
 		EngineHost.Step();
 		Assert.Equal(1, debug.transform.childCount);
+		// Outside play mode the old preview goes at once.
+		Application.isPlaying = false;
+		debug.mutatoPrefab = ship.asteroidPrefabs[0];
+		debug.Update();
+		Application.isPlaying = true;
+		Assert.Equal(1, debug.transform.childCount);
+		debug.mutatoPrefab = ship.mutatoPrefab;
+		EngineHost.Step();
 		Transform preview = debug.transform.GetChild(0);
 		Assert.Equal("Debug Mutato", preview.name);
 		Assert.NotNull(preview.GetComponent<Mutato>());

@@ -501,7 +501,7 @@ namespace UnityEngine
         /// <summary>
         /// OnDisable and OnDestroy for the scripts that woke, then the object (with its children) is gone.
         /// </summary>
-        private static void DestroyNow(Object obj)
+        internal static void DestroyNow(Object obj)
         {
             if (obj._destroyed)
             {

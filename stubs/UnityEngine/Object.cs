@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Object (the Unity engine cannot be had here): a name, Unity's "fake null" (a destroyed
-// object compares equal to null and is false), Destroy, Instantiate and the scene searches.
+// object compares equal to null and is false), Destroy, DestroyImmediate, Instantiate and the scene searches.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -39,6 +39,17 @@ namespace UnityEngine
             if ((object)obj != null)
             {
                 EngineHost.Destroy(obj, t);
+            }
+        }
+
+        /// <summary>
+        /// Destroyed at once, not at the end of the frame (the form edit mode needs).
+        /// </summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if ((object)obj != null)
+            {
+                EngineHost.DestroyNow(obj);
             }
         }
 

@@ -217,6 +217,15 @@ namespace UnityEngine
             }
         }
 
+        public void LookAt(Vector3 worldPosition)
+        {
+            Vector3 direction = worldPosition - position;
+            if (direction != Vector3.zero)
+            {
+                rotation = Quaternion.LookRotation(direction, Vector3.up);
+            }
+        }
+
         private static Vector3 Divide(Vector3 a, Vector3 b)
         {
             return new Vector3(b.x == 0f ? 0f : a.x / b.x, b.y == 0f ? 0f : a.y / b.y, b.z == 0f ? 0f : a.z / b.z);
