@@ -34,9 +34,9 @@ public class AudioController : MonoBehaviour
 	private string _playingScriptSegment;
 	private List<string> _queuedScriptSegments;
 	/// <summary>
-	/// Set by a segment's trigger callback. It is cleared only when a clip looks ahead to a
-	/// triggered next segment, so a trigger fired during that clip lets the next segment skip its
-	/// wait.
+	/// Set by a segment's trigger callback. It is cleared when a clip looks ahead to a triggered
+	/// next segment, so a trigger fired during that clip lets the next segment skip its wait, and
+	/// when a triggered segment has used it.
 	/// </summary>
 	private bool _triggered;
 
@@ -110,6 +110,7 @@ public class AudioController : MonoBehaviour
 						yield return null;
 					}
 				}
+				_triggered = false;
 			}
 
 			if (scriptSegment.delaySeconds > 0)
@@ -295,7 +296,7 @@ public class AudioController : MonoBehaviour
 	/// </summary>
 	private int[] SplitNumber(int value)
 	{
-		var numberOfDigits = (int)(1 + System.Math.Log(value, 1000));
+		var numberOfDigits = value > 0 ? (int)(1 + System.Math.Log(value, 1000)) : 1;
 		var numbers = Enumerable.Range(1, numberOfDigits)
 				 .Select(n => (int)(value / System.Math.Pow(1000, numberOfDigits - n)) % 1000);
 		return numbers.ToArray();

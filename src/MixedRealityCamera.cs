@@ -42,8 +42,8 @@ public class MixedRealityCamera : MonoBehaviour
 	{
 		_camera = GetComponent<Camera>();
 
-		// Settings are only loaded and the save loop only started when active at Awake; enabling
-		// later with F2 leaves _settingsPath unset and nothing is saved.
+		// Settings are loaded and the save loop started here when active at Awake, else on the
+		// first enable with F2.
 		if (_isActive)
 		{
 			_settingsPath = System.IO.Path.Combine(Application.persistentDataPath, "MixedRealitySettings.json");
@@ -155,6 +155,12 @@ public class MixedRealityCamera : MonoBehaviour
 			else
 			{
 				Enable();
+				if (_settingsPath == null)
+				{
+					_settingsPath = System.IO.Path.Combine(Application.persistentDataPath, "MixedRealitySettings.json");
+					LoadData();
+					StartCoroutine(SaveIfDirty());
+				}
 			}
 			// Returning here keeps the F2 toggle from also applying other keys in the same frame.
 			return;
@@ -277,9 +283,9 @@ public class MixedRealityCamera : MonoBehaviour
 			}
 			else if (_activeHand.currentAttachedObject == null && _activeHand.controller != null && _activeHand.controller.GetPress(EVRButtonId.k_EButton_ApplicationMenu))
 			{
-				// Rotation delta since last step is composed onto the camera so turning the hand
-				// turns the camera by the same amount.
-				transform.rotation *= _activeHand.transform.rotation * Quaternion.Inverse(_lastRotation);
+				// Rotation delta since last step, taken in world space, is applied before the
+				// camera's rotation so turning the hand turns the camera by the same amount.
+				transform.rotation = _activeHand.transform.rotation * Quaternion.Inverse(_lastRotation) * transform.rotation;
 				_lastRotation = _activeHand.transform.rotation;
 			}
 

@@ -89,13 +89,20 @@ public class SaveManager : MonoBehaviour
 				StreamReader reader = file.OpenText();
 				string jsonString = reader.ReadToEnd();
 				reader.Close();
-				JSONObject gameJson = JSONObject.Create(jsonString);
+				// A file that is not a readable save is skipped, so the others are still listed.
+				try
+				{
+					JSONObject gameJson = JSONObject.Create(jsonString);
 
-				SavedGameData data = new SavedGameData();
-				data.fileName = file.Name;
-				data.Deserialize(gameJson);
+					SavedGameData data = new SavedGameData();
+					data.fileName = file.Name;
+					data.Deserialize(gameJson);
 
-				savedGameDatas.Add(data);
+					savedGameDatas.Add(data);
+				}
+				catch (Exception)
+				{
+				}
 			}
 		}
 
@@ -112,7 +119,11 @@ public class SaveManager : MonoBehaviour
 			TransformSavedGameData(activeSavedGameData);
 		}
 		
-		// Each call starts a new autosave loop; an earlier one is not stopped here.
+		// Each call starts a new autosave loop and stops an earlier one.
+		if (_autoSaveCoroutine != null)
+		{
+			StopCoroutine(_autoSaveCoroutine);
+		}
 		_autoSaveCoroutine = StartCoroutine(AutoSave());
 		
 		if (OnGameLoaded != null) OnGameLoaded();

@@ -39,15 +39,15 @@ public class SavedGameData : ISerializable
     }
 
     public JSONObject Serialize() {
-        // Each Serialize adds the time since _timeStarted but never resets it. Saving twice in one
-        // session therefore counts the early part twice.
+        // Each Serialize adds the time since _timeStarted and restarts it there, so saving twice
+        // in one session counts each part once.
         UpdateTimePlayed();
 
         JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
         json.AddField("id", id);
-        // Written with the current culture's format and read back with DateTime.Parse, so a save
-        // can fail to load under a different culture.
-        json.AddField("created", created.ToString());
+        // Written in the round-trip format, which DateTime.Parse reads under any culture; older
+        // saves in their culture's format still read as before.
+        json.AddField("created", created.ToString("o"));
         // Stored as a float, so precision is lost on very long play times.
         json.AddField("secondsPlayed", (float)secondsPlayed);
         json.AddField("playerData", playerData.Serialize());
@@ -107,5 +107,6 @@ public class SavedGameData : ISerializable
     private void UpdateTimePlayed() {
         // Example: started at 10:00:00 and saved at 10:05:30, so 330 seconds are added.
         secondsPlayed += (DateTime.Now - _timeStarted).TotalSeconds;
+        _timeStarted = DateTime.Now;
     }
 }

@@ -19,8 +19,14 @@ public class TutorialController : MonoBehaviour
 		SaveManager.OnGameLoaded += OnGameLoaded;
 	}
 
+	private void OnDestroy()
+	{
+		SaveManager.OnGameLoaded -= OnGameLoaded;
+	}
+
 	/// <summary>
-	/// A script stopped here counts as finished, so the step advances through OnAudioComplete.
+	/// A script stopped here counts as finished, so the step advances through OnAudioComplete; when
+	/// that already started the next step's script, it is not started again.
 	/// </summary>
 	private void PlayTutorialAudioIfAbleTo()
 	{
@@ -36,7 +42,10 @@ public class TutorialController : MonoBehaviour
 
 			var saveGame = GameController.Instance.saveManager.activeSavedGameData;
 
-			PlayTutorialAudio(saveGame.tutorialStep.ToString());
+			if (_audioCoroutine == null)
+			{
+				PlayTutorialAudio(saveGame.tutorialStep.ToString());
+			}
 		}		
 	}
 

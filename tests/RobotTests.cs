@@ -11,6 +11,7 @@ public class RobotTests : SceneTest
 {
 	[Theory]
 	[InlineData(1234567, "one million two hundred and thirty four thousand five hundred and sixty seven")]
+	[InlineData(0, "")]
 	[InlineData(10, "ten")]
 	[InlineData(13, "thirteen")]
 	[InlineData(19, "nineteen")]
@@ -72,6 +73,34 @@ public class RobotTests : SceneTest
 		EngineHost.Run(3f);
 		Assert.Contains("OnAudioComplete", log.ToString());
 		Assert.Equal(TutorialStep.Lab1, ship.saveManager.activeSavedGameData.tutorialStep);
+	}
+
+	[Fact]
+	public void AFiredTriggerIsUsedOnceAndALaterScriptWaitsForItsOwn()
+	{
+		NewGame();
+		EngineHost.Run(3f);
+		Press(ship.rightHand, ship.lobby.elevator.Button(FloorData.FloorID.Lab));
+		EngineHost.Run(6f);
+		Assert.Contains("OnAudioComplete", log.ToString());
+		var script = ScriptableObject.CreateInstance<RobotScriptStaticData>();
+		script.scriptSegments = new[] { ship.robotScripts["Tutorial/PickFirstMutato"].scriptSegments[1] };
+		EngineHost.RegisterResource("Data/Robot/Scripts/Test/WellDone", script);
+		ship.audioController.StartCoroutine(ship.audioController.PlayScript("Test/WellDone", null));
+		EngineHost.Run(0.5f);
+		Assert.False(ship.robotAudioSource.isPlaying);
+	}
+
+	[Fact]
+	public void LoadingWhileATutorialScriptRunsStartsTheNextStepsScriptOnce()
+	{
+		NewGame();
+		EngineHost.Run(3f);
+		SavedGameData save = ship.saveManager.activeSavedGameData;
+		save.SetTutorialStep(TutorialStep.None);
+		ship.saveManager.LoadGame(save);
+		Assert.Equal(TutorialStep.PickFirstMutato, save.tutorialStep);
+		Assert.Single(Lines(log.ToString(), "Queueing: Tutorial/PickFirstMutato"));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -62,7 +63,9 @@ public class SaveAndElevatorTests : SceneTest
 	public void StartReadsTheSavesSetsUpTheLobbyAndWelcomes()
 	{
 		Directory.CreateDirectory(SavesDir);
+		File.WriteAllText(Path.Combine(SavesDir, "Game_0"), "");
 		File.WriteAllText(Path.Combine(SavesDir, "Game_1"), MINIMAL_SAVE + "}");
+		File.WriteAllText(Path.Combine(SavesDir, "Game_2"), MINIMAL_SAVE);
 		StartShip();
 
 		Assert.Equal("Game_1", Assert.Single(ship.saveManager.savedGameDatas).fileName);
@@ -170,6 +173,17 @@ public class SaveAndElevatorTests : SceneTest
 		Assert.Single(LabMutatosOnDisk(file));
 	}
 
+	[Fact]
+	public void EachSaveAddsOnlyThePlayTimeSinceTheLastOne()
+	{
+		SavedGameData data = Read(MINIMAL_SAVE + "}");
+		System.Threading.Thread.Sleep(200);
+		data.Serialize();
+		double first = data.secondsPlayed;
+		data.Serialize();
+		Assert.True(first >= 12.2 && data.secondsPlayed - first < 0.1, first + " then " + data.secondsPlayed);
+	}
+
 	private static List<MutatoData> LabMutatosOnDisk(string file)
 	{
 		return Read(File.ReadAllText(file)).playerData.GetFloorData(FloorData.FloorID.Lab).mutatoDatas;
@@ -239,6 +253,24 @@ public class SaveAndElevatorTests : SceneTest
 		Assert.Equal(1, back.playerData.currentSystemIndex);
 		Assert.Equal(TutorialStep.PickFirstMutato, back.tutorialStep);
 		Assert.Equal(new Vector3(0.1f, 10.7f, -0.3f), back.playerData.GetFloorData(FloorData.FloorID.Lab).mutatoDatas[0].position);
+	}
+
+	[Fact]
+	public void ASaveWrittenUnderOneCultureLoadsUnderAnother()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try
+		{
+			SavedGameData data = Read(MINIMAL_SAVE + "}");
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			string json = Json(data);
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			Assert.Equal(data.created, Read(json).created);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Theory]

@@ -222,6 +222,14 @@ public class ShipPiecesTests : SceneTest
 		controller.Release(EVRButtonId.k_EButton_Axis0);
 		EngineHost.Step();
 		Assert.Equal(before.z + 0.5f, spectator.transform.position.z, 3);
+		controller.Press(EVRButtonId.k_EButton_ApplicationMenu);
+		EngineHost.Step();
+		Quaternion turned = Quaternion.Euler(30f, 0f, 0f) * spectator.transform.rotation;
+		ship.rightHand.transform.rotation = Quaternion.Euler(30f, 0f, 0f) * ship.rightHand.transform.rotation;
+		EngineHost.Step();
+		controller.Release(EVRButtonId.k_EButton_ApplicationMenu);
+		EngineHost.Step();
+		Assert.True(Quaternion.Angle(turned, spectator.transform.rotation) < 1f);
 		EngineHost.Run(2.1f);
 
 		Assert.True(File.Exists(Path.Combine(persistentPath, "MixedRealitySettings.json")));
@@ -234,6 +242,27 @@ public class ShipPiecesTests : SceneTest
 		Assert.True(Quaternion.Angle(savedRotation, reread.transform.rotation) < 0.1f);
 		Assert.Equal(fov + 1f, reread.GetComponent<Camera>().fieldOfView);
 		Assert.False(ship.mixedRealityFloorMesh.activeSelf);
+	}
+
+	[Fact]
+	public void MixedRealityCameraTurnedOnWithF2ReadsAndSavesItsSettings()
+	{
+		StartShip();
+		string file = Path.Combine(persistentPath, "MixedRealitySettings.json");
+		File.WriteAllText(file, "{\"position\":{\"x\":1,\"y\":2,\"z\":3},\"rotation\":{\"x\":0,\"y\":90,\"z\":0},\"fov\":42}");
+		ship.mixedRealityCamera.gameObject.SetActive(false);
+		ship.mixedRealityCamera.isActive = false;
+		MixedRealityCamera spectator = Object.Instantiate(ship.mixedRealityCamera.gameObject).GetComponent<MixedRealityCamera>();
+		spectator.gameObject.SetActive(true);
+		Camera camera = spectator.GetComponent<Camera>();
+		Assert.False(camera.enabled);
+		Key(KeyCode.F2);
+		Assert.True(camera.enabled);
+		Assert.Equal(new Vector3(1f, 2f, 3f), spectator.transform.position);
+		Assert.Equal(42f, camera.fieldOfView);
+		Key(KeyCode.Plus);
+		EngineHost.Run(2.1f);
+		Assert.Equal(43f, JSONObject.Create(File.ReadAllText(file))["fov"].n);
 	}
 
 	[Fact]
