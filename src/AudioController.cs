@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Speaks for the robot through one AudioSource. Only one script plays at a time, and scripts
-/// requested meanwhile wait in _queuedScriptSegments.
+/// requested meanwhile wait in _queuedScriptNames.
 /// </summary>
 public class AudioController : MonoBehaviour
 {
@@ -31,8 +31,8 @@ public class AudioController : MonoBehaviour
 	private AudioSource _audioSource;
 	private Coroutine _scriptCoroutine;
 
-	private string _playingScriptSegment;
-	private List<string> _queuedScriptSegments;
+	private string _playingScriptName;
+	private List<string> _queuedScriptNames;
 	/// <summary>
 	/// Set by a segment's trigger callback. It is cleared when a clip looks ahead to a triggered
 	/// next segment, so a trigger fired during that clip lets the next segment skip its wait, and
@@ -43,7 +43,7 @@ public class AudioController : MonoBehaviour
 	public void Awake()
 	{
 		_audioSource = GetComponent<AudioSource>();
-		_queuedScriptSegments = new List<string>();
+		_queuedScriptNames = new List<string>();
 	}
 
 	/// <summary>
@@ -62,13 +62,13 @@ public class AudioController : MonoBehaviour
 	/// </summary>
 	public IEnumerator PlayScript(string scriptName, System.Action finishedCallback)
 	{
-		if (_playingScriptSegment == null)
+		if (_playingScriptName == null)
 		{
 			Debug.Log("Playing: " + scriptName);
 			var scriptStaticData = Resources.Load<RobotScriptStaticData>("Data/Robot/Scripts/" + scriptName);
 			if (scriptStaticData != null)
 			{
-				_playingScriptSegment = scriptName;
+				_playingScriptName = scriptName;
 				yield return _scriptCoroutine = StartCoroutine(ScriptSequence(scriptStaticData, finishedCallback));
 			}
 			else
@@ -76,10 +76,10 @@ public class AudioController : MonoBehaviour
 				Debug.Log("Attempted to play a script segment that does not exist");
 			}
 		}
-		else if (scriptName != _playingScriptSegment)
+		else if (scriptName != _playingScriptName)
 		{
 			Debug.Log("Queueing: " + scriptName);
-			_queuedScriptSegments.Add(scriptName);
+			_queuedScriptNames.Add(scriptName);
 		}
 		else
 		{
@@ -190,7 +190,7 @@ public class AudioController : MonoBehaviour
 
 		// Cleared before the callback so a script started from it plays at once rather than being
 		// queued.
-		_playingScriptSegment = null;
+		_playingScriptName = null;
 		if (finishedCallback != null)
 		{
 			finishedCallback();
@@ -198,11 +198,11 @@ public class AudioController : MonoBehaviour
 
 		// Only the head of the queue starts here; its own sequence pulls the next one when done.
 		// Queued scripts get no callback.
-		if (_queuedScriptSegments.Count > 0)
+		if (_queuedScriptNames.Count > 0)
 		{
-			var scriptSegment = _queuedScriptSegments[0];
-			_queuedScriptSegments.RemoveAt(0);
-			yield return StartCoroutine(PlayScript(scriptSegment, null));
+			var nextScriptName = _queuedScriptNames[0];
+			_queuedScriptNames.RemoveAt(0);
+			yield return StartCoroutine(PlayScript(nextScriptName, null));
 		}
 	}
 

@@ -10,17 +10,17 @@ public class DrawDebugMutato : MonoBehaviour
   public GameObject mutatoPrefab;
 
   private GameObject _mutatoMesh;
-  private GameObject _oldType;
+  private GameObject _previousPrefab;
 
 	// Use this for initialization
 	public void Start ()
   {
-    _oldType = mutatoPrefab;
+    _previousPrefab = mutatoPrefab;
 	}
 
   public void Update()
   {
-    if (_oldType != mutatoPrefab) {
+    if (_previousPrefab != mutatoPrefab) {
       if (_mutatoMesh != null) {
         // Destroy is not allowed outside play mode, where Unity expects DestroyImmediate.
         if (Application.isPlaying) {
@@ -37,7 +37,7 @@ public class DrawDebugMutato : MonoBehaviour
         _mutatoMesh.transform.parent = this.transform;
       }
 
-      _oldType = mutatoPrefab;
+      _previousPrefab = mutatoPrefab;
     }
   }
 }

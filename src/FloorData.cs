@@ -48,26 +48,25 @@ public class FloorData : ISerializable
 	public JSONObject Serialize()
 	{
 		JSONObject json = new JSONObject(JSONObject.Type.OBJECT);
-		JSONObject list1 = new JSONObject(JSONObject.Type.ARRAY);
+		JSONObject mutatoDatasJSON = new JSONObject(JSONObject.Type.ARRAY);
 		foreach(MutatoData data in mutatoDatas)
 		{
-			list1.Add(data.Serialize() );
+			mutatoDatasJSON.Add(data.Serialize() );
 		}
-		json.AddField("mutatoDatas", list1);
+		json.AddField("mutatoDatas", mutatoDatasJSON);
 
 		// Floor objects are grouped into one array per className so Deserialize can rebuild each
 		// entry as its own subclass.
-		JSONObject list2 = new JSONObject(JSONObject.Type.OBJECT);
+		JSONObject floorObjectDatasJSON = new JSONObject(JSONObject.Type.OBJECT);
 		foreach (FloorObjectData data in floorObjectDatas)
 		{
-			if(!list2.HasField(data.className))
+			if(!floorObjectDatasJSON.HasField(data.className))
 			{
-				JSONObject temp = new JSONObject(JSONObject.Type.ARRAY);
-				list2.AddField(data.className, temp);
+				floorObjectDatasJSON.AddField(data.className, new JSONObject(JSONObject.Type.ARRAY));
 			}
-			list2[data.className].Add(data.Serialize());
+			floorObjectDatasJSON[data.className].Add(data.Serialize());
 		}
-		json.AddField("floorObjectDatas", list2);
+		json.AddField("floorObjectDatas", floorObjectDatasJSON);
 
 		json.AddField("floorID", floorID.ToString() );
 

@@ -12,22 +12,22 @@ public class MutatoMeshStitcher {
     public GameObject Stitch(GameObject mesh, GameObject skeleton)
     {
         /* Catalogue all skeleton bones in a dictionary to make for easier access while remapping */
-        var catalog_ = new TransformCatalog(skeleton.transform);
+        var boneCatalog = new TransformCatalog(skeleton.transform);
 
         /* Collect all skinned mesh renderers from the mesh source */
         var skinnedMeshRenderers = mesh.GetComponentsInChildren<SkinnedMeshRenderer>();
 
         /* Create mesh child to handle transformation data */
-        var child_ = AddChild(mesh, skeleton.transform);
+        var meshChild = AddChild(mesh, skeleton.transform);
 
         /* For every SkinnedMeshRenderer we add a copy to the skeleton and map its bones onto the skeleton */
         foreach (var skinnedMeshRenderer in skinnedMeshRenderers)
         {
-            var skinnedMeshRenderer_ = AddSkinnedMeshRenderer(skinnedMeshRenderer, child_);
-            skinnedMeshRenderer_.bones = TranslateTransforms(skinnedMeshRenderer.bones, catalog_);
+            var stitchedRenderer = AddSkinnedMeshRenderer(skinnedMeshRenderer, meshChild);
+            stitchedRenderer.bones = TranslateTransforms(skinnedMeshRenderer.bones, boneCatalog);
         }
 
-        return child_;
+        return meshChild;
     }
 
 
@@ -65,14 +65,14 @@ public class MutatoMeshStitcher {
 
     Transform[] TranslateTransforms(Transform[] sources, TransformCatalog transformCatalog)
     {
-        var translated_ = new Transform[sources.Length];
+        var translated = new Transform[sources.Length];
 
         for (var i = 0; i < sources.Length; i++) {
             // A bone name with no match in the catalog becomes a null entry.
-            translated_[i] = DictionaryExtensions.Find(transformCatalog, sources[i].name);
+            translated[i] = DictionaryExtensions.Find(transformCatalog, sources[i].name);
         }
 
-        return translated_;
+        return translated;
     }
 
     //? Dictionary cannot be extended, so adding subclass instead

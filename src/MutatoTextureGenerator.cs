@@ -301,18 +301,18 @@ public class MutatoTextureGenerator : MonoBehaviour {
 
 	    // Starts with every file name in the save folder; names referenced by a creature on any
 	    // floor are removed, and whatever remains is deleted.
-	    List<string> usedTextureFilePaths = Directory.GetFiles(texturesFolderPath).Select(path => Path.GetFileNameWithoutExtension(path)).ToList<string>();
+	    List<string> unusedTextureFileNames = Directory.GetFiles(texturesFolderPath).Select(path => Path.GetFileNameWithoutExtension(path)).ToList<string>();
 	    foreach (FloorData floorData in GameController.Instance.playerData.floorDatas) {
 	       foreach (MutatoData mutato in floorData.mutatoDatas) {
 	           string textureFileName = GetFileName(MutatoData.GetTextureFileNameForMutatoData(mutato));
 	           // The check avoids a second Remove when several creatures share the same texture.
-	           if (usedTextureFilePaths.Contains(textureFileName)) {
-	               usedTextureFilePaths.Remove(textureFileName);
+	           if (unusedTextureFileNames.Contains(textureFileName)) {
+	               unusedTextureFileNames.Remove(textureFileName);
 	           }
 	       }
 	    }
 
-	    foreach (string unusedFileName in usedTextureFilePaths) {
+	    foreach (string unusedFileName in unusedTextureFileNames) {
 	        try {
                 File.Delete(GetFilePath(unusedFileName));
             } catch (IOException ex) {

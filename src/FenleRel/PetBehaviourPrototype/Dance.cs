@@ -48,7 +48,7 @@ namespace FenleRel.PetBehaviourPrototype
  
 			// Each hop rises 0.2 above the start position over 0.25s and falls back over 0.25s
 			// while tilting 20 degrees alternately left and right.
-			Vector3 jumpHeight = _initialPosition + new Vector3(0, 0.2f, 0);
+			Vector3 jumpPosition = _initialPosition + new Vector3(0, 0.2f, 0);
 			Quaternion initialRotation = _controller.transform.rotation;
 			Quaternion leftRotation = Quaternion.Euler(0, 0, 20);
 			Quaternion rightRotation = Quaternion.Euler(0, 0, -20);
@@ -66,7 +66,7 @@ namespace FenleRel.PetBehaviourPrototype
 					_controller.StartCoroutine(Auto.RotateTo(_controller.transform, initialRotation * rightRotation, 0.5f, EaseType.QuadOut));
 				}
 
-				yield return _controller.StartCoroutine(Auto.MoveTo(_controller.transform, jumpHeight, 0.25f, EaseType.QuadOut));
+				yield return _controller.StartCoroutine(Auto.MoveTo(_controller.transform, jumpPosition, 0.25f, EaseType.QuadOut));
 				yield return _controller.StartCoroutine(Auto.MoveTo(_controller.transform, _initialPosition, 0.25f, EaseType.QuadIn));
 				isLeft = !isLeft;
 			}

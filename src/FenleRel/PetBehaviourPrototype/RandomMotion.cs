@@ -40,9 +40,9 @@ namespace FenleRel.PetBehaviourPrototype
 			float wanderSize = 1.5f;
 			// The point is around the world origin, not the pet, so wandering stays within about
 			// 1.5 units of the origin.
-			Vector3 targetDirection = Random.insideUnitSphere * wanderSize;
+			Vector3 randomPoint = Random.insideUnitSphere * wanderSize;
 			NavMeshHit navHit;
-			if (NavMesh.SamplePosition(targetDirection, out navHit, wanderSize, 1))
+			if (NavMesh.SamplePosition(randomPoint, out navHit, wanderSize, 1))
 			{
 				_controller.PlayMovementSound();
 				_controller.agent.SetDestination(navHit.position);
