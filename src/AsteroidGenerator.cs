@@ -65,7 +65,7 @@ public class AsteroidGenerator : MonoBehaviour
       _asteroidPrefabs[Random.Range(0, _asteroidPrefabs.Length)],
       GetRandomSpawnPosition(),
       Random.rotation
-    ) as GameObject;
+    );
     newAsteroid.transform.parent = this.transform;
     _asteroids.Add(newAsteroid);
     return newAsteroid;

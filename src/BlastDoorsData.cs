@@ -19,10 +19,8 @@ public class BlastDoorsData : FloorObjectData
     {
         base.Deserialize(json);
 
-        bool tempIsOpen;
         // Defaults to closed when the field is absent, so saves written before this field still
         // load.
-        json.GetField(out tempIsOpen, "isOpen", false);
-        isOpen = tempIsOpen;
+        json.GetField(out isOpen, "isOpen", false);
     }
 }

@@ -32,7 +32,7 @@ public class DrawDebugMutato : MonoBehaviour
       // A cleared prefab field leaves no preview.
       if (mutatoPrefab != null) {
         // Rotated 180 degrees about Y so the preview faces the other way.
-        _mutatoMesh = Instantiate(mutatoPrefab, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 180.0f, 0.0f))) as GameObject;
+        _mutatoMesh = Instantiate(mutatoPrefab, Vector3.zero, Quaternion.Euler(new Vector3(0.0f, 180.0f, 0.0f)));
         _mutatoMesh.name = "Debug Mutato";
         _mutatoMesh.transform.parent = this.transform;
       }

@@ -140,7 +140,7 @@ public partial class Floor : MonoBehaviour
 	{
 		foreach (Mutato mutato in _mutatos) {
 			if (mutato.GetComponent<Throwable>().isAttached) {
-				mutato.GetComponent<Mutato>().Drop();
+				mutato.Drop();
 			}
 		}
 	}

@@ -32,10 +32,8 @@ public class FloorPanel : MonoBehaviour
         if (_isPressed)
         {
             // LookAt aims at the hand position flattened onto the panel's height, so the panel
-            // swivels flat; the direction is computed but not used.
+            // swivels flat.
             Vector3 handProjectedPosition = new Vector3(hand.transform.position.x, transform.position.y, hand.transform.position.z);
-
-            Vector3 direction = (handProjectedPosition - transform.position).normalized;
 
             transform.LookAt(handProjectedPosition);
         }

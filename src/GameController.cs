@@ -142,7 +142,7 @@ public class GameController : MonoBehaviour
 	public IEnumerator SpawnMutato(MutatoData data, Vector3 position, Quaternion rotation, bool addToCurrentFloor,
 		MutatoPanelData mutatoPanelData, bool autoPlayBehaviours, Action<Mutato> callback)
 	{
-		GameObject mutatoObject = Instantiate(mutatoPrefab, position, rotation) as GameObject;
+		GameObject mutatoObject = Instantiate(mutatoPrefab, position, rotation);
 		mutatoObject.transform.parent = currentFloor.transform;
 		
 		Mutato mutato = mutatoObject.GetComponent<Mutato>();
@@ -161,7 +161,7 @@ public class GameController : MonoBehaviour
 	public IEnumerator SpawnFloorObject(FloorObjectData data, bool addToCurrentFloor, Action<FloorObject> callback)
 	{
 		GameObject prefab = Resources.Load(data.prefabPath) as GameObject;
-		GameObject floorObjectObject = Instantiate(prefab, data.position, Quaternion.Euler(data.rotation)) as GameObject;
+		GameObject floorObjectObject = Instantiate(prefab, data.position, Quaternion.Euler(data.rotation));
 		floorObjectObject.transform.parent = currentFloor.transform;
 		
 		FloorObject floorObject = floorObjectObject.GetComponent<FloorObject>();

@@ -13,9 +13,7 @@ public class Lobby : Floor
 
     public override List<FloorObjectData> InitializeFloorObjectDatas()
     {
-        var floorObjectDatas = new List<FloorObjectData>();
-
-        return floorObjectDatas;
+        return new List<FloorObjectData>();
     }
 
     public override IEnumerator Setup()

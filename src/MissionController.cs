@@ -136,9 +136,7 @@ public class MissionController
 	/// </summary>
 	public MissionData GenerateOrder(int minNumberOfTraits, int maxNumberOfTraits)
 	{
-		MissionData missionData = GenerateMissionData(minNumberOfTraits, maxNumberOfTraits, 0,0,0,0);
-		
-		return missionData;
+		return GenerateMissionData(minNumberOfTraits, maxNumberOfTraits, 0,0,0,0);
 	}
 
 	/// <summary>

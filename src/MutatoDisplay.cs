@@ -81,7 +81,7 @@ public class MutatoDisplay : MonoBehaviour
     data.secondaryColor = new TraitType(MutatoData.Trait.SecondaryColor, _secondaryColor);
     data.tertiaryColor = new TraitType(MutatoData.Trait.TertiaryColor, _tertiaryColor);
 
-    GameObject mutato = Instantiate(_mutatoPrefab, transform.position, transform.rotation) as GameObject;
+    GameObject mutato = Instantiate(_mutatoPrefab, transform.position, transform.rotation);
     Mutato mutatoScript = mutato.GetComponent<Mutato>();
     // Kinematic so the displayed mutato stays parented and does not fall.
     mutatoScript.GetComponent<Rigidbody>().isKinematic = true;

@@ -224,7 +224,7 @@ public class MutatoTextureGenerator : MonoBehaviour {
 		// ReadPixels reads from the active render texture, so it must be set before reading and
 		// cleared afterwards.
 		RenderTexture.active = renderTexture;
-		texture.ReadPixels(new Rect(0, 0, (float)textureSize, (float)textureSize), 0, 0);
+		texture.ReadPixels(new Rect(0, 0, textureSize, textureSize), 0, 0);
 		texture.Apply();
 
 		RenderTexture.active = null;
@@ -301,7 +301,7 @@ public class MutatoTextureGenerator : MonoBehaviour {
 
 	    // Starts with every file name in the save folder; names referenced by a creature on any
 	    // floor are removed, and whatever remains is deleted.
-	    List<string> unusedTextureFileNames = Directory.GetFiles(texturesFolderPath).Select(path => Path.GetFileNameWithoutExtension(path)).ToList<string>();
+	    List<string> unusedTextureFileNames = Directory.GetFiles(texturesFolderPath).Select(path => Path.GetFileNameWithoutExtension(path)).ToList();
 	    foreach (FloorData floorData in GameController.Instance.playerData.floorDatas) {
 	       foreach (MutatoData mutato in floorData.mutatoDatas) {
 	           string textureFileName = GetFileName(MutatoData.GetTextureFileNameForMutatoData(mutato));

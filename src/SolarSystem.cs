@@ -37,14 +37,14 @@ public class SolarSystem : MonoBehaviour
     foreach (PlanetData planetData in GameController.Instance.playerData.currentSystemData.planetDatas) {
       // Load the planet.
       GameObject planetPrefab = Resources.Load("Prefabs/Environment/" + planetData.planetModelName) as GameObject;
-      GameObject planet = Instantiate(planetPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+      GameObject planet = Instantiate(planetPrefab, Vector3.zero, Quaternion.identity);
       planet.GetComponentInChildren<Renderer>().material.color = planetData.planetColor;
       _planets.Add(planet);
 
       // Load the ring (if the planet has one).
       if (!string.IsNullOrEmpty(planetData.ringModelName)) {
         GameObject ringPrefab = Resources.Load("Prefabs/Environment/" + planetData.ringModelName) as GameObject;
-        GameObject ring = Instantiate(ringPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject ring = Instantiate(ringPrefab, Vector3.zero, Quaternion.identity);
         ring.GetComponentInChildren<Renderer>().material.color = planetData.planetColor;
         ring.transform.parent = planet.transform;
         ring.transform.rotation = Quaternion.Euler(Random.Range(-15.0f, 15.0f), 0.0f, Random.Range(-15.0f, 15.0f));

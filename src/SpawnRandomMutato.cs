@@ -65,7 +65,7 @@ public class SpawnRandomMutato : MonoBehaviour
       Random.Range(0.0f, 359.0f)
     );
 
-    GameObject mutato = Instantiate(GameController.Instance.mutatoPrefab, position, Quaternion.Euler(eulers)) as GameObject;
+    GameObject mutato = Instantiate(GameController.Instance.mutatoPrefab, position, Quaternion.Euler(eulers));
     // Generate runs as a coroutine on this spawner, so destroying the spawner stops the mutato's
     // build partway.
     StartCoroutine(mutato.GetComponent<Mutato>().Generate(combined));
