@@ -90,7 +90,7 @@ public class MixedRealityCamera : MonoBehaviour
 			System.IO.StreamReader reader = fileInfo.OpenText();
 			string contents = reader.ReadToEnd();
 			reader.Close();
-			JSONObject jsonData = JSONObject.Create(contents, -2, false, false);
+			JSONObject jsonData = JSONObject.Create(contents);
 
 			// Position is stored local but rotation world, matching what SaveData writes; changing
 			// one side alone breaks round-tripping.

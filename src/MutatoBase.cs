@@ -94,7 +94,7 @@ public class MutatoBase : MonoBehaviour {
         if (includeTexture)
         {
             yield return StartCoroutine(MutatoTextureGenerator.Instance.Generate(data,
-                                        new Action<Texture2D>(HandleGeneratedTexture)));
+                                        HandleGeneratedTexture));
         }
         else
         {

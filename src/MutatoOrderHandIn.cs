@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -159,8 +158,7 @@ public class MutatoOrderHandIn : FloorObject, IMutatoController
         yield return new WaitForSeconds( 1 );
         audioSource.PlayOneShot( suckSound );
 
-        int i;
-        for ( i = 0; i < wayPoints.Length; i++ )
+        for ( int i = 0; i < wayPoints.Length; i++ )
         {
             yield return StartCoroutine( Auto.MoveTo( _currentMutato.transform, wayPoints[i].position, wayPointTimes[i], EaseType.Linear ) );
         }

@@ -52,7 +52,7 @@ public class TutorialController : MonoBehaviour
 	private void PlayTutorialAudio(string scriptName)
 	{
 		// Script path is Tutorial/ plus the step's enum name.
-		_audioCoroutine = StartCoroutine(_audioController.PlayScript("Tutorial/" + scriptName, new System.Action(OnAudioComplete)));
+		_audioCoroutine = StartCoroutine(_audioController.PlayScript("Tutorial/" + scriptName, OnAudioComplete));
 	}
 
 	/// <summary>

@@ -48,14 +48,6 @@ public class JSONObject
         return obj;
     }
 
-    /// <summary>
-    /// The depth and strictness options of the library are not needed here: the text is parsed in full.
-    /// </summary>
-    public static JSONObject Create(string val, int maxDepth, bool storeExcessLevels, bool strict)
-    {
-        return Create(val);
-    }
-
     public JSONObject this[string key]
     {
         get
