@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using Random = UnityEngine.Random;
 using UnityEngine;
